@@ -1,0 +1,10 @@
+namespace Melretro.BelreTor.Common
+{
+    /// <summary>
+    /// Internal to this assembly and declares no members.
+    /// </summary>
+    class LoginInfo
+    {
+
+    }
+}

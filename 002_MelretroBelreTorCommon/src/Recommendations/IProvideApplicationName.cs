@@ -1,0 +1,10 @@
+namespace Melretro.BelreTor.Common.Recommendations
+{
+    /// <summary>
+    /// Implemented by recommendations tied to the application that issued the work.
+    /// </summary>
+    public interface IProvideApplicationName
+    {
+        string ApplicationName { get; }
+    }
+}

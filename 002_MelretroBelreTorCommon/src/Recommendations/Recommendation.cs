@@ -1,0 +1,44 @@
+using System;
+using System.Security.Cryptography;
+
+using Melretro.BelreTor.Common.ClrStubs;
+using Melretro.BelreTor.Common.Configuration;
+using Melretro.BelreTor.Common.Database;
+using Melretro.BelreTor.Common.Graphs;
+
+namespace Melretro.BelreTor.Common.Recommendations
+{
+    /// <summary>
+    /// Defines the type of a function referenced in the plan cache.
+    /// </summary>
+    [Serializable]
+    public enum FunctionType
+    {
+        /// <summary>
+        /// Intrinsic functions like GetDate() and RTRIM()
+        /// </summary>
+        Intrinsic,
+
+        /// <summary>
+        /// User-Defined Functions
+        /// </summary>
+        UserDefined
+    }
+
+    /// <summary>
+    /// Defines the lock type of a row or a page.
+    /// </summary>
+    [Serializable]
+    public enum IndexLockType
+    {
+        /// <summary>
+        /// Represents an Alloc Page lock
+        /// </summary>
+        Page,
+
+        /// <summary>
+        /// Represents a row lock
+        /// </summary>
+        Row,
+    }
+}
