@@ -75,9 +75,9 @@ namespace Melretro.BelreTor.AnalysisEngine
          timer.Dispose();
       }
 
-      public bool IsCancelled()
+      public bool IsCancelled
       {
-         return cancelled;
+         get { return cancelled; }
       }
 
       public void Cancel()

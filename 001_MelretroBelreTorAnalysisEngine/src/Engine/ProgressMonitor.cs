@@ -93,11 +93,8 @@ namespace Melretro.BelreTor.AnalysisEngine.Engine
         {
             if (timer != null) EndWait();
 
-            // The event carries raw work units here, not percentages as Worked raises, and the
-            // percent field is left unchanged.
-            float old = totalWorked;
             totalWorked = totalWork;
-            FirePropertyChanged(PROP_PERCENTCOMPLETE, old, totalWorked);
+            UpdatePercentComplete();
         }
 
         public string Description

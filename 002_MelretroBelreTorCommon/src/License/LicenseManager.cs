@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using DeployLX.Licensing.v4;
-using TracerX;
+using BBS.TracerX;
 
 namespace Melretro.BelreTor.Common.License {
     /// <summary>

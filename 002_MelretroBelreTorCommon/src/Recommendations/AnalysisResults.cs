@@ -482,7 +482,7 @@ namespace Melretro.BelreTor.Common.Recommendations
 
     #region Methods
 
-    private static readonly TracerX.Logger Log = TracerX.Logger.GetLogger("AnalysisResults");
+    private static readonly BBS.TracerX.Logger Log = BBS.TracerX.Logger.GetLogger("AnalysisResults");
 
     /// <summary>
     /// Versioning tag.
@@ -986,7 +986,7 @@ namespace Melretro.BelreTor.Common.Recommendations
     #region Filtering
     internal IList<IRecommendation> GetFilterRecommendations(FilterAnalysisResults filter, String value)
     {
-      if (filter == FilterAnalysisResults.None) { return Recommendations; }
+      if (filter == FilterAnalysisResults.Unknown) { return Recommendations; }
       List<IRecommendation> r = new List<IRecommendation>();
       Boolean searchForAll = String.IsNullOrEmpty(value);
       foreach (IRecommendation i in _recommendations)

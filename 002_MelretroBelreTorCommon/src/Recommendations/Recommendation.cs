@@ -1,10 +1,7 @@
 using System;
 using System.Security.Cryptography;
 
-using Melretro.BelreTor.Common.ClrStubs;
 using Melretro.BelreTor.Common.Configuration;
-using Melretro.BelreTor.Common.Database;
-using Melretro.BelreTor.Common.Graphs;
 
 namespace Melretro.BelreTor.Common.Recommendations
 {

@@ -8,7 +8,7 @@ using System.Net;
 using System.Text;
 using Melretro.BelreTor.Common.Helper;
 using Microsoft.Win32;
-using TracerX;
+using BBS.TracerX;
 using Melretro.BelreTor.Common.Helpers;
 
 #endregion

@@ -6,7 +6,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Runtime.CompilerServices;
-using TracerX;
+using BBS.TracerX;
 
 #endregion
 
