@@ -6,6 +6,33 @@ using Melretro.BelreTor.Common.Configuration;
 namespace Melretro.BelreTor.Common.Recommendations
 {
     /// <summary>
+    /// Base of every recommendation: its type gives its ID.
+    /// </summary>
+    [Serializable]
+    public abstract class Recommendation : IRecommendation
+    {
+        protected Recommendation(RecommendationType recommendationType)
+        {
+            RecommendationType = recommendationType;
+        }
+
+        public RecommendationType RecommendationType { get; private set; }
+
+        public string ID
+        {
+            get { return RecommendationType.ToString(); }
+        }
+
+        public string Category { get; set; }
+
+        public int ImpactFactor { get; set; }
+
+        public int ComputedRankFactor { get; set; }
+
+        public int RankID { get; set; }
+    }
+
+    /// <summary>
     /// Defines the type of a function referenced in the plan cache.
     /// </summary>
     [Serializable]

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Recommendations;
+using Melretro.BelreTor.Common.Recommendations;
 using Melretro.BelreTor.AnalysisEngine.Helpers;
-using Microsoft.Data.Schema.ScriptDom.Sql;
+using Microsoft.SqlServer.TransactSql.ScriptDom;
 
 namespace Melretro.BelreTor.AnalysisEngine.BestPractices.Queries
 {

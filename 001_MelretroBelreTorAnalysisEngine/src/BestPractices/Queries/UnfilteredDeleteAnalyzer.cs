@@ -4,8 +4,8 @@ namespace Melretro.BelreTor.AnalysisEngine.BestPractices.Queries
 	using System.Collections.Generic;
 	using Melretro.BelreTor.AnalysisEngine;
 	using Melretro.BelreTor.AnalysisEngine.Helpers;
-	using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Recommendations;
-	using Microsoft.Data.Schema.ScriptDom.Sql;
+	using Melretro.BelreTor.Common.Recommendations;
+	using Microsoft.SqlServer.TransactSql.ScriptDom;
 
 	internal class UnfilteredDeleteAnalyzer : AbstractQueryAnalyzer
 	{
@@ -31,17 +31,17 @@ namespace Melretro.BelreTor.AnalysisEngine.BestPractices.Queries
 		{
 			// Only a DELETE with no WHERE clause whose target is a named object is a candidate;
 			// other target kinds are never flagged.
-			if (fragment.WhereClause == null && fragment.Target is SchemaObjectDataModificationTarget)
+			if (fragment.DeleteSpecification.WhereClause == null && fragment.DeleteSpecification.Target is NamedTableReference)
 			{
 				// A DELETE that starts with a CTE is skipped, even when it has no WHERE clause.
-				if (fragment.WithCommonTableExpressionsAndXmlNamespaces == null || fragment.WithCommonTableExpressionsAndXmlNamespaces.CommonTableExpressions.Count == 0)
+				if (fragment.WithCtesAndXmlNamespaces == null || fragment.WithCtesAndXmlNamespaces.CommonTableExpressions.Count == 0)
 				{
-					Dictionary<string, TableSource> tableSources = TSqlParsingHelpers.GetTableSources(fragment.FromClauses);
+					Dictionary<string, TableReference> tableSources = TSqlParsingHelpers.GetTableSources(fragment.DeleteSpecification.FromClause?.TableReferences);
 					// More than one table source in the FROM clauses means a join that may filter
 					// rows, so only zero or one source is reported.
 					if (tableSources.Count <= 1)
 					{
-						SchemaObjectDataModificationTarget sodmt = (SchemaObjectDataModificationTarget)fragment.Target;
+						NamedTableReference sodmt = (NamedTableReference)fragment.DeleteSpecification.Target;
 						string tableName = TSqlParsingHelpers.GetNormalizedName(sodmt.SchemaObject.Identifiers);
 						string schemalessName = TSqlParsingHelpers.GetNormalizedName(sodmt.SchemaObject.Identifiers, false);
 						string baseTableName = sodmt.SchemaObject.BaseIdentifier.Value;
@@ -55,7 +55,7 @@ namespace Melretro.BelreTor.AnalysisEngine.BestPractices.Queries
 						// schema and base name are taken from that source.
 						if (tableSources.ContainsKey(tableName) == true)
 						{
-							SchemaObjectTableSource sots = tableSources[tableName] as SchemaObjectTableSource;
+							NamedTableReference sots = tableSources[tableName] as NamedTableReference;
 							if (sots == null)
 							{
 								// only want to check delete for tables not views

@@ -3,8 +3,8 @@ namespace Melretro.BelreTor.AnalysisEngine.BestPractices.Queries
 	using System.Collections.Generic;
 	using Melretro.BelreTor.AnalysisEngine;
 	using Melretro.BelreTor.AnalysisEngine.Helpers;
-	using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Recommendations;
-	using Microsoft.Data.Schema.ScriptDom.Sql;
+	using Melretro.BelreTor.Common.Recommendations;
+	using Microsoft.SqlServer.TransactSql.ScriptDom;
 
 	internal class UnionSetAbuseAnalyzer : AbstractQueryAnalyzer
 	{
