@@ -200,6 +200,7 @@ namespace Melretro.BelreTor.Common.Update
             {
                 Phase = InstallPhase.Downloading;
                 NotifyInstallProgressChanged(InstallPhase.Downloading, 0);
+                LoadMetadata();
                 sourceFile = metadata["appdata.downloadurl-x86", productId];
                 if (!string.IsNullOrEmpty(sourceFile))
                     sourceFile = metadata.BaseURL + sourceFile;

@@ -134,7 +134,7 @@ namespace Melretro.BelreTor.Common.Update
 
         public void Install(IntPtr hWnd)
         {
-            if (downloader.Phase == InstallPhase.Error)
+            if (Downloader.Phase == InstallPhase.Error)
                 throw new InvalidOperationException();
 
             lock (installingObjectLock)
