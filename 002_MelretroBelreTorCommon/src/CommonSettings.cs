@@ -26,6 +26,21 @@ namespace Melretro.BelreTor.Common
         /// </summary>
         public int AnalysisResultsHistoryLimitInDays { get; set; } = 90;
 
+        /// <summary>
+        /// Set by <see cref="FindCloudServer"/>: the last instance looked up is an Azure SQL server.
+        /// </summary>
+        public bool IsAzureServer { get; private set; }
+
+        /// <summary>
+        /// Set by <see cref="FindCloudServer"/>: the last instance looked up is an Amazon RDS server.
+        /// </summary>
+        public bool IsAmazonServer { get; private set; }
+
+        /// <summary>
+        /// Set by the snapshot collector from the server's version string.
+        /// </summary>
+        public bool IsLinux { get; set; }
+
         public string GetAnalysisResultsFolder()
         {
             return AnalysisResultsFolder;
@@ -34,6 +49,36 @@ namespace Melretro.BelreTor.Common
         public int GetAnalysisResultsHistoryLimitInDays()
         {
             return AnalysisResultsHistoryLimitInDays;
+        }
+
+        /// <summary>
+        /// Tells Azure and Amazon servers from the host name of the instance
+        /// (<c>[tcp:]host[\instance][,port]</c>).
+        /// </summary>
+        public void FindCloudServer(string instanceName)
+        {
+            IsAzureServer = IsAzureHost(instanceName);
+            IsAmazonServer = IsAmazonHost(instanceName);
+        }
+
+        internal static bool IsAzureHost(string instanceName)
+        {
+            return HostName(instanceName).EndsWith(".database.windows.net", StringComparison.OrdinalIgnoreCase);
+        }
+
+        internal static bool IsAmazonHost(string instanceName)
+        {
+            return HostName(instanceName).EndsWith(".rds.amazonaws.com", StringComparison.OrdinalIgnoreCase);
+        }
+
+        private static string HostName(string instanceName)
+        {
+            string host = (instanceName ?? string.Empty).Trim();
+            if (host.StartsWith("tcp:", StringComparison.OrdinalIgnoreCase))
+            {
+                host = host.Substring(4);
+            }
+            return host.Split(',', '\\')[0].Trim();
         }
     }
 }
