@@ -18,96 +18,51 @@ namespace Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers
             return value == null || value is DBNull;
         }
 
-        private static object Value(object value)
+        private static T As<T>(object value, Func<object, IFormatProvider, T> convert, IFormatProvider culture = null)
         {
-            return value is DBNull ? null : value;
+            return convert(value is DBNull ? null : value, culture ?? CultureInfo.InvariantCulture);
         }
 
         #endregion
 
         #region SqlDataReader
 
-        public static bool ToBoolean(this SqlDataReader reader, string name)
-        {
-            return Convert.ToBoolean(Value(reader[name]), CultureInfo.InvariantCulture);
-        }
+        public static bool ToBoolean(this SqlDataReader reader, string name) => As(reader[name], Convert.ToBoolean);
 
-        public static byte ToTinyInt(this SqlDataReader reader, int ordinal)
-        {
-            return Convert.ToByte(Value(reader[ordinal]), CultureInfo.InvariantCulture);
-        }
+        public static byte ToTinyInt(this SqlDataReader reader, int ordinal) => As(reader[ordinal], Convert.ToByte);
 
-        public static int ToInt32(this SqlDataReader reader, string name)
-        {
-            return Convert.ToInt32(Value(reader[name]), CultureInfo.InvariantCulture);
-        }
+        public static int ToInt32(this SqlDataReader reader, string name) => As(reader[name], Convert.ToInt32);
 
-        public static long ToLong(this SqlDataReader reader, string name)
-        {
-            return Convert.ToInt64(Value(reader[name]), CultureInfo.InvariantCulture);
-        }
+        public static long ToLong(this SqlDataReader reader, string name) => As(reader[name], Convert.ToInt64);
 
-        public static ulong ToUInt64(this SqlDataReader reader, string name)
-        {
-            return Convert.ToUInt64(Value(reader[name]), CultureInfo.InvariantCulture);
-        }
+        public static ulong ToUInt64(this SqlDataReader reader, string name) => As(reader[name], Convert.ToUInt64);
 
-        public static double ToDouble(this SqlDataReader reader, string name)
-        {
-            return Convert.ToDouble(Value(reader[name]), CultureInfo.InvariantCulture);
-        }
+        public static double ToDouble(this SqlDataReader reader, string name) => As(reader[name], Convert.ToDouble);
 
-        public static decimal ToDecimal(this SqlDataReader reader, string name)
-        {
-            return Convert.ToDecimal(Value(reader[name]), CultureInfo.InvariantCulture);
-        }
+        public static decimal ToDecimal(this SqlDataReader reader, string name) => As(reader[name], Convert.ToDecimal);
 
-        public static DateTime ToDateTime(this SqlDataReader reader, string name)
-        {
-            return Convert.ToDateTime(Value(reader[name]), CultureInfo.InvariantCulture);
-        }
+        public static DateTime ToDateTime(this SqlDataReader reader, string name) => As(reader[name], Convert.ToDateTime);
 
         /// <summary>
         /// A datetime column, or text parsed in the given culture.
         /// </summary>
-        public static DateTime ToDateTime(this SqlDataReader reader, int ordinal, CultureInfo culture)
-        {
-            return Convert.ToDateTime(Value(reader[ordinal]), culture);
-        }
+        public static DateTime ToDateTime(this SqlDataReader reader, int ordinal, CultureInfo culture) => As(reader[ordinal], Convert.ToDateTime, culture);
 
-        public static string ToString(this SqlDataReader reader, string name)
-        {
-            return Convert.ToString(Value(reader[name]), CultureInfo.InvariantCulture);
-        }
+        public static string ToString(this SqlDataReader reader, string name) => As(reader[name], Convert.ToString);
 
-        public static string ToString(this SqlDataReader reader, int ordinal)
-        {
-            return Convert.ToString(Value(reader[ordinal]), CultureInfo.InvariantCulture);
-        }
+        public static string ToString(this SqlDataReader reader, int ordinal) => As(reader[ordinal], Convert.ToString);
 
         #endregion
 
         #region DataRow
 
-        public static int ToInt32(this DataRow row, string name)
-        {
-            return Convert.ToInt32(Value(row[name]), CultureInfo.InvariantCulture);
-        }
+        public static int ToInt32(this DataRow row, string name) => As(row[name], Convert.ToInt32);
 
-        public static long ToLong(this DataRow row, string name)
-        {
-            return Convert.ToInt64(Value(row[name]), CultureInfo.InvariantCulture);
-        }
+        public static long ToLong(this DataRow row, string name) => As(row[name], Convert.ToInt64);
 
-        public static string ToString(this DataRow row, string name)
-        {
-            return Convert.ToString(Value(row[name]), CultureInfo.InvariantCulture);
-        }
+        public static string ToString(this DataRow row, string name) => As(row[name], Convert.ToString);
 
-        public static string ToString(this DataRow row, int ordinal)
-        {
-            return Convert.ToString(Value(row[ordinal]), CultureInfo.InvariantCulture);
-        }
+        public static string ToString(this DataRow row, int ordinal) => As(row[ordinal], Convert.ToString);
 
         #endregion
     }
