@@ -40,11 +40,6 @@ namespace Melretro.BelreTor.Common.Recommendations
 
         public string TableName { get; set; }
 
-        public IList<DatabaseObjectName> SourceObjects
-        {
-            get { return _sourceObjects; }
-        }
-
         public void AddSourceObject(DatabaseObjectName objectName)
         {
             _sourceObjects.Add(objectName);
