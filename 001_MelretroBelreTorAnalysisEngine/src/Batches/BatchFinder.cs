@@ -12,6 +12,18 @@ namespace Melretro.BelreTor.AnalysisEngine.Batches
     /// </summary>
     public static class BatchFinder
     {
+        public const string WMI_Namespace_CIMV2 = @"root\cimv2";
+
+        public const string WMI_Namespace_MicrosoftVolumeEncryption = @"root\cimv2\Security\MicrosoftVolumeEncryption";
+
+        /// <summary>
+        /// A WMI property to read.
+        /// </summary>
+        public class WmiObjectNameType
+        {
+            public string Name { get; set; }
+        }
+
         /// <summary>
         /// Name suffixes from newest to oldest, with the major version each stands for.
         /// </summary>
@@ -41,5 +53,50 @@ namespace Melretro.BelreTor.AnalysisEngine.Batches
             }
             return plain;
         }
+
+        #region WMI through the server
+
+        /// <summary>
+        /// Reads the properties of every instance of a WMI class through the server (OLE
+        /// Automation), one "Property: value" row each, every instance starting with an
+        /// "ObjectInfoAsOf: time" row.
+        /// </summary>
+        public static string GetEnumWMI(ServerVersion ver, string wmiNamespace, string wmiClassName, string[] wmiProperties)
+        {
+            return GetWmiHeader(wmiNamespace, wmiClassName, wmiProperties, false) + GetBatch("EnumWMIProperties", ver) + GetBatch("EnumWMI", ver);
+        }
+
+        /// <summary>
+        /// Reads the properties of a WMI class (a singleton when the name ends in "=@") through the
+        /// server as Name/Value rows; appendMachineName keeps the instance named as the server's
+        /// machine.
+        /// </summary>
+        public static string GetWMIObjProps(ServerVersion ver, string wmiClassName, string[] wmiProperties, bool appendMachineName)
+        {
+            return GetWmiHeader(WMI_Namespace_CIMV2, wmiClassName, wmiProperties, appendMachineName) + GetBatch("EnumWMIProperties", ver) + GetBatch("GetWMIObjProps", ver);
+        }
+
+        public static string GetWMIObjProps(ServerVersion ver, string wmiClassName, WmiObjectNameType[] wmiProperties, bool appendMachineName)
+        {
+            return GetWMIObjProps(ver, wmiClassName, Array.ConvertAll(wmiProperties, p => p.Name), appendMachineName);
+        }
+
+        /// <summary>
+        /// Declares what the WMI batches read: the names are the code's own, quoted as N'' literals.
+        /// </summary>
+        private static string GetWmiHeader(string wmiNamespace, string wmiClassName, string[] wmiProperties, bool appendMachineName)
+        {
+            return string.Format(
+                "DECLARE @wmiNamespace nvarchar(256), @wmiClass nvarchar(256), @wmiProperties nvarchar(4000), @appendMachineName bit;\r\n" +
+                "SELECT @wmiNamespace = {0}, @wmiClass = {1}, @wmiProperties = {2}, @appendMachineName = {3};\r\n",
+                Literal(wmiNamespace), Literal(wmiClassName), Literal(string.Join(",", wmiProperties)), appendMachineName ? 1 : 0);
+        }
+
+        private static string Literal(string text)
+        {
+            return "N'" + text.Replace("'", "''") + "'";
+        }
+
+        #endregion
     }
 }

@@ -6,6 +6,8 @@ namespace Melretro.BelreTor.Common.Recommendations
     public interface IRecommendation
     {
         string ID { get; }
+        RecommendationType RecommendationType { get; }
+        string FindingText { get; }
         string Category { get; }
         int ImpactFactor { get; }
         int ComputedRankFactor { get; }

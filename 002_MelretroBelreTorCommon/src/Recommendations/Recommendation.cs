@@ -2,6 +2,7 @@ using System;
 using System.Security.Cryptography;
 
 using Melretro.BelreTor.Common.Configuration;
+using Melretro.BelreTor.Common.Resources;
 
 namespace Melretro.BelreTor.Common.Recommendations
 {
@@ -21,6 +22,14 @@ namespace Melretro.BelreTor.Common.Recommendations
         public string ID
         {
             get { return RecommendationType.ToString(); }
+        }
+
+        /// <summary>
+        /// What was found: the description of the recommendation's type.
+        /// </summary>
+        public virtual string FindingText
+        {
+            get { return BelreTorResources.GetDescription(ID); }
         }
 
         public string Category { get; set; }

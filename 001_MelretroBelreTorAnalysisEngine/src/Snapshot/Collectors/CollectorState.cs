@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Management;
 using System.Data.SqlClient;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Configuration;
+using Melretro.BelreTor.Common.Configuration;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
 
 // ReSharper disable InconsistentNaming

@@ -9,10 +9,8 @@ using System.Linq;
 
 using BBS.TracerX;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.CollectedData;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
 
-using Melretro.BelreTor.AnalysisEngine.Geppetto;
 using Melretro.BelreTor.AnalysisEngine.Snapshot.WMI;
 using Melretro.BelreTor.Common;
 using Melretro.BelreTor.AnalysisEngine.Batches;

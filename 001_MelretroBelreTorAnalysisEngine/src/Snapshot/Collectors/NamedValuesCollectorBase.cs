@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Logging;
 
 namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
 {

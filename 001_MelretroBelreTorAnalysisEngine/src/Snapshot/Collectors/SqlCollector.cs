@@ -5,11 +5,9 @@ using System.Data;
 
 using BBS.TracerX;
 
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.CollectedData;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Configuration;
+using Melretro.BelreTor.Common.Configuration;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
 
-using Melretro.BelreTor.AnalysisEngine.Geppetto;
 using Melretro.BelreTor.Common;
 using Melretro.BelreTor.AnalysisEngine.Batches;
 

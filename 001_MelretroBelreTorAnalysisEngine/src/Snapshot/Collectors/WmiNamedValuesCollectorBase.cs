@@ -7,7 +7,6 @@ using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
 using Melretro.BelreTor.AnalysisEngine.Batches;
 using Melretro.BelreTor.AnalysisEngine.Snapshot.WMI;
-using Melretro.BelreTor.AnalysisEngine.Utility;
 using Melretro.BelreTor.Common;
 using System.Data;
 using BBS.TracerX;
