@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Collections.Generic;
 
-using Melretro.BelreTor.AnalysisEngine.Configuration;
 
 using Melretro.BelreTor.AnalysisEngine.Snapshot.WMI;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;

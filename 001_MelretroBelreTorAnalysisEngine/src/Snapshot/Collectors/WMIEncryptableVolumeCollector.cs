@@ -6,9 +6,7 @@ using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
 using Melretro.BelreTor.AnalysisEngine.Batches;
 using Melretro.BelreTor.AnalysisEngine.Snapshot.WMI;
-using Melretro.BelreTor.AnalysisEngine.Utility;
 using Melretro.BelreTor.Common;
-using Microsoft.SqlServer.Management.Smo;
 using BBS.TracerX;
 
 namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors

@@ -36,5 +36,10 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.WMI
         }
 
         #endregion
+
+        private WMITCP Last()
+        {
+            return this[Count - 1];
+        }
     }
 }
