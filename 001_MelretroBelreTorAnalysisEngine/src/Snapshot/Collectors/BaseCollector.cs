@@ -123,6 +123,15 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
             _exceptions.Add(ex);
         }
 
+        /// <summary>
+        /// Keeps the exception inside one whose message is the format given, with the exception's
+        /// message as its argument.
+        /// </summary>
+        protected void AddException(string format, Exception ex)
+        {
+            AddException(new Exception(string.Format(format, ex.Message), ex));
+        }
+
         protected void HandleError(string where, Exception ex)
         {
             ExceptionLogger.Log(_logX, where + " Exception:", ex);

@@ -64,7 +64,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
                     else
                     { continue; }
                 }
-                bp = new BlockingProcess();
+                bp = new BlockingProcess() { BlockedWait = DataHelper.ToLong(dr, "waittime") };
                 _blockers.Add(s, bp);
             }
 

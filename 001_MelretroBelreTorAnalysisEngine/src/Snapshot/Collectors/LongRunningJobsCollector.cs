@@ -5,7 +5,6 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
     using Melretro.BelreTor.AnalysisEngine.Batches;
     using System.Collections.Generic;
     using System.Data;
-    using Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors.DependentData;
     using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
 
     /// <summary>

@@ -3,7 +3,6 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
     using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
     using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
     using Melretro.BelreTor.AnalysisEngine.Batches;
-    using Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors.DependentData;
     using Melretro.BelreTor.AnalysisEngine.Snapshot.SQL;
     using System.Collections.Generic;
     using System.Data;

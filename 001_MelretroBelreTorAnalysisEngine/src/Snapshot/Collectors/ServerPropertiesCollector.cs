@@ -6,7 +6,6 @@ using System.Linq;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
 using Melretro.BelreTor.Common;
 using Melretro.BelreTor.AnalysisEngine.Batches;
-using Melretro.BelreTor.AnalysisEngine.Configuration;
 using Melretro.BelreTor.AnalysisEngine.Snapshot.SQL;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
 

@@ -171,19 +171,19 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors {
 				// else gets tempdb.
 				if (_server != null && _server.IsAzureServer) {
 					cmd.Parameters.Add(new SqlParameter("@azure", 1));
-					cmd.Parameters.Add(new SqlParameter("@aws", 0));
+					cmd.Parameters.Add(new SqlParameter("@aws", (object)0));
 					cmd.Parameters.Add(new SqlParameter("@dbname", "master"));
 				}
 
 				else if (_server != null && _server.IsAmazonServer) {
-					cmd.Parameters.Add(new SqlParameter("@azure", 0));
+					cmd.Parameters.Add(new SqlParameter("@azure", (object)0));
 					cmd.Parameters.Add(new SqlParameter("@aws", 1));
 					cmd.Parameters.Add(new SqlParameter("@dbname", "tempdb"));
 				}
 
 				else {
-					cmd.Parameters.Add(new SqlParameter("@azure", 0));
-					cmd.Parameters.Add(new SqlParameter("@aws", 0));
+					cmd.Parameters.Add(new SqlParameter("@azure", (object)0));
+					cmd.Parameters.Add(new SqlParameter("@aws", (object)0));
 					cmd.Parameters.Add(new SqlParameter("@dbname", "tempdb"));
 				}
 

@@ -3,7 +3,6 @@ using System.Data;
 using Melretro.BelreTor.Common;
 using Melretro.BelreTor.AnalysisEngine.Snapshot.SQL;
 using Melretro.BelreTor.AnalysisEngine.Batches;
-using Melretro.BelreTor.AnalysisEngine.Configuration;
 using Wintellect.PowerCollections;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;

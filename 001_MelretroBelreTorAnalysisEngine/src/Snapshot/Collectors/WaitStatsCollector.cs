@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using Melretro.BelreTor.Common;
 using Melretro.BelreTor.AnalysisEngine.Batches;
-using Melretro.BelreTor.AnalysisEngine.Configuration;
 using Melretro.BelreTor.AnalysisEngine.Snapshot.SQL;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;

@@ -7,13 +7,11 @@ using System.Linq;
 using Melretro.BelreTor.Common;
 
 using Melretro.BelreTor.AnalysisEngine.Batches;
-using Melretro.BelreTor.AnalysisEngine.Configuration;
 using Melretro.BelreTor.AnalysisEngine.Snapshot.SQL;
 using Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors.WaitingObjects;
 using Wintellect.PowerCollections;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Recommendations;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
 using DataHelper = Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers.DataHelper;
 

@@ -2,7 +2,7 @@ using System.Data.SqlClient;
 using System.Collections.Generic;
 
 using Wintellect.PowerCollections;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Recommendations;
+using Melretro.BelreTor.Common.Recommendations;
 
 namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors.WaitingObjects
 {

@@ -60,6 +60,14 @@ namespace Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers
 
         public static long ToLong(this DataRow row, string name) => As(row[name], Convert.ToInt64);
 
+        public static ulong ToUInt64(this DataRow row, string name) => As(row[name], Convert.ToUInt64);
+
+        public static double ToDouble(this DataRow row, string name) => As(row[name], Convert.ToDouble);
+
+        public static bool ToBoolean(this DataRow row, string name) => As(row[name], Convert.ToBoolean);
+
+        public static DateTime ToDateTime(this DataRow row, string name) => As(row[name], Convert.ToDateTime);
+
         public static string ToString(this DataRow row, string name) => As(row[name], Convert.ToString);
 
         public static string ToString(this DataRow row, int ordinal) => As(row[ordinal], Convert.ToString);
