@@ -62,15 +62,15 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors.CloudCollectors
                 {                                               
                     GroupIds = new List<string>(){instancesecuritygroupId}                   
                 };
-            DescribeSecurityGroupsResponse res = EC2Client.DescribeSecurityGroups(req);
+            DescribeSecurityGroupsResponse res = EC2Client.DescribeSecurityGroupsAsync(req).Result;
                 if (res.SecurityGroups.Count > 0)
                 {
                     foreach (SecurityGroup group in res.SecurityGroups)
                     {
                         // Only the first permission rule of each group is read, and the list from
                         // the last group replaces any earlier one.
-                        var ipraneges = group.IpPermissions.FirstOrDefault().IpRanges;
-                        lstOfIPranges = ipraneges.Select(x => x.ToString()).ToList();
+                        var ipraneges = group.IpPermissions.FirstOrDefault().Ipv4Ranges;
+                        lstOfIPranges = ipraneges.Select(x => x.CidrIp).ToList();
                     }
                 }
                 //Describe instances
