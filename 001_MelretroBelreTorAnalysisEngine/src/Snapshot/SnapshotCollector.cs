@@ -10,10 +10,9 @@ using BBS.TracerX;
 
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Services;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.State;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Values;
+using Melretro.BelreTor.Common.Values;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Metrics;
 using Melretro.BelreTor.AnalysisEngine.Cancel;
 using Melretro.BelreTor.AnalysisEngine.Snapshot.Analyzers;
@@ -24,6 +23,8 @@ using Melretro.BelreTor.Common;
 
 namespace Melretro.BelreTor.AnalysisEngine.Snapshot
 {
+    using Snapshot = Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots.Snapshot;
+
     /// <summary>
     /// Collects snapshot/trend information for the specified sql server instance.
     /// </summary>

@@ -23,9 +23,18 @@ namespace Melretro.BelreTor.Common.Values
     public class SnapshotMetrics
     {
         public double ProcessorUsagePercent;
+        /// <summary>
+        /// The busiest processor's usage.
+        /// </summary>
+        public double ProcessorUsagePercentHigh;
         public double RetransmitPercent;
+        public double AverageDiskQueueLength;
+        /// <summary>
+        /// The busiest disk's queue length, and its name.
+        /// </summary>
         public double AverageDiskQueueLengthHigh;
-        public long PageLifeExpectancy;
+        public string AverageDiskQueueLengthHighName;
+        public ulong PageLifeExpectancy;
         public int BlockingProcessCount;
         public ulong LongestBlockingTimeInSeconds;
         public ulong LongestRunningTransactionInSeconds;
