@@ -30,6 +30,14 @@ namespace SqlServerStandIn
         public string Database { get; set; }
         public Dictionary<string, JsonElement> Parameters { get; set; }
         public int Delay { get; set; }
+
+        /// <summary>
+        /// Answers only this many matching requests (0: all); later ones go on to the next file, so
+        /// a counter can read differently from one request to the next.
+        /// </summary>
+        public int Times { get; set; }
+
+        internal int Answered;
         public List<ResultSet> ResultSets { get; set; } = new List<ResultSet>();
         public ResponseError Error { get; set; }
 
@@ -88,7 +96,15 @@ namespace SqlServerStandIn
 
         public Response Find(string text, string database, IDictionary<string, string> parameters)
         {
-            return Responses.FirstOrDefault(r => r.Matches(text, database, parameters));
+            lock (Responses)
+            {
+                Response response = Responses.FirstOrDefault(r => (r.Times == 0 || r.Answered < r.Times) && r.Matches(text, database, parameters));
+                if (response != null)
+                {
+                    response.Answered++;
+                }
+                return response;
+            }
         }
 
         private static T Read<T>(string file)

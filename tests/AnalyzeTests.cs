@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors;
+using Melretro.BelreTor.AnalysisEngine.Snapshot.SQL;
+using Melretro.BelreTor.Common.Configuration;
+using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
+using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
+using SqlServerStandIn;
+using Xunit;
+
+namespace Melretro.BelreTor.Tests
+{
+    /// <summary>The Analyze command against the SQL Server stand-in, and the rules its collection rests on.</summary>
+    public class AnalyzeTests
+    {
+        internal const string Password = "Sample-Passw0rd";
+
+        internal static string DataFolder(string name)
+        {
+            return Path.Combine(AppContext.BaseDirectory, "Data", name);
+        }
+
+        [Fact]
+        public void AnalyzeCollectsTheServerAndComputesItsMetricsWhileAFailingCollectorIsRecorded()
+        {
+            using (StandInServer server = new StandInServer(DataFolder("Analyze")))
+            {
+                // Long enough for the 30-second collectors to take their closing sample.
+                var run = StartTests.Run("Analyze", "--server", server.DataSource, "--user", "sa", "--password", Password, "--minutes", "0.6");
+
+                Assert.Equal(0, run.Code);
+                foreach (string line in new[]
+                {
+                    "ActiveNetworkCards: 1", "TotalNetworkBandwidth: 1000000000", "AllowedProcessorCount: 2",
+                    "TotalMaxClockSpeed: 4800", "TotalNumberOfLogicalProcessors: 8", "TotalPhysicalMemory: 25769803776",
+                    "MaxServerMemory: 12288", "WindowsVersion: 10.0 (14393)",
+                    "ProcessorUsagePercent: 70", "ProcessorUsagePercentHigh: 80", "RetransmitPercent: 5",
+                    "AverageDiskQueueLength: 3", "AverageDiskQueueLengthHigh: 5", "AverageDiskQueueLengthHighName: D:",
+                    "PageLifeExpectancy: 250", "BlockingProcessCount: 2", "LongestBlockingTimeInSeconds: 12",
+                    "LongestRunningTransactionInSeconds: 95",
+                    "Exception: The SELECT permission was denied on the object 'sysjobactivity'"
+                })
+                {
+                    Assert.Contains(line, run.Out);
+                }
+            }
+        }
+
+        [Fact]
+        public void AnAzureServerIsAnalyzedWithoutWmiThroughMaster()
+        {
+            string log = Path.GetTempFileName();
+            using (StandInServer server = new StandInServer(DataFolder("Analyze"), log))
+            {
+                var run = StartTests.Run("Analyze", "--server", "standin.database.windows.net," + server.Port, "--user", "sa", "--password", Password, "--minutes", "0.02");
+
+                Assert.Equal(0, run.Code);
+                Assert.Contains("PageLifeExpectancy: 900", run.Out);
+            }
+            string[] requests = File.ReadAllLines(log).Where(l => l.Contains("\"@dbname\"")).ToArray();
+            File.Delete(log);
+            Assert.Contains(requests, r => r.Contains("AS SQLServerServiceAccount"));
+            Assert.All(requests, r => Assert.Contains("\"@azure\":\"1\",\"@aws\":\"0\",\"@dbname\":\"master\"", r));
+            Assert.DoesNotContain(requests, r => r.Contains("@wmiNamespace") || r.Contains("FROM sys.master_files"));
+        }
+
+        [Fact]
+        public void CollectorRulesAcrossSamples()
+        {
+            using (StandInServer server = new StandInServer(DataFolder("Rules")))
+            {
+                SqlConnectionInfo info = new SqlConnectionInfo { InstanceName = server.DataSource, UserName = "sa", Password = Password };
+                using (var conn = SQLHelper.GetConnection(info))
+                {
+                    CollectorState state = new CollectorState(conn) { ConnectionInfo = info };
+                    ServerVersion ver = info.GetProductVersion(conn);
+                    var cpu = new WMIPerfOSProcessorCollector(ver, 0, 0) { ConnectionInfo = info };
+                    var blocking = new BlockingProcessCollector(ver, 0, 0) { ConnectionInfo = info };
+
+                    cpu.Run(state);
+                    blocking.Run(state);
+                    // One sample gives no processor time yet.
+                    Assert.Equal(0, cpu.GetAvgCpu(0));
+
+                    cpu.Run(state);
+                    blocking.Run(state);
+                    // Processors 0 and 2 (mask 101) are 80% and 40% busy; all four average 42.5%.
+                    Assert.Equal(60, cpu.GetAvgCpu(0x5));
+                    Assert.Equal(2, cpu.GetProcessorCount(0x5));
+                    Assert.Equal(4, cpu.GetProcessorCount(0));
+                    Assert.Equal(43, cpu.GetAvgCpu(0));
+                    Assert.Equal(80, cpu.GetAvgCpuHigh());
+                    // A blocker seen again keeps its longest wait: 61 rose to 9000 ms, 62 stays at 7000 ms.
+                    Assert.Equal(new long[] { 9000, 7000 }, blocking.BlockingProcesses.Select(b => b.BlockedWait).OrderByDescending(w => w));
+                    Assert.False(cpu.HasException || blocking.HasException);
+                }
+            }
+        }
+
+        [Fact]
+        public void WaitStatisticsDifferenceKeepsWhatWaitedBetweenTheReadings()
+        {
+            WaitStatsSnapshots readings = new WaitStatsSnapshots
+            {
+                new WaitStats(DateTime.Today, new List<WaitInfo>
+                {
+                    new WaitInfo { Type = "PAGEIOLATCH_SH", Time = 1000, SignalTime = 10 },
+                    new WaitInfo { Type = "CXPACKET", Time = 9000, SignalTime = 900 },
+                    new WaitInfo { Type = "LCK_M_X", Time = 500, SignalTime = 5 }
+                }),
+                new WaitStats(DateTime.Today.AddMinutes(1), new List<WaitInfo>
+                {
+                    new WaitInfo { Type = "PAGEIOLATCH_SH", Time = 4000, SignalTime = 40 },
+                    // cleared in between: counts from 0 again
+                    new WaitInfo { Type = "CXPACKET", Time = 2000, SignalTime = 200 },
+                    new WaitInfo { Type = "LCK_M_X", Time = 500, SignalTime = 5 },
+                    new WaitInfo { Type = "WRITELOG", Time = 700, SignalTime = 7 }
+                })
+            };
+
+            WaitStats difference = readings.GetDifference();
+
+            Assert.Equal(new[] { "PAGEIOLATCH_SH 3000", "CXPACKET 2000", "WRITELOG 700" }, difference.Top(5).Select(w => w.Type + " " + w.Time));
+            Assert.Equal(5700UL, difference.TotalWaitTime);
+            Assert.Equal(3700UL, difference.GetWaitInfo(new[] { "pageiolatch", "WRITE" }, true).Time);
+            Assert.Null(difference.GetWaitInfo(new[] { "LCK_M_X" }, false));
+        }
+    }
+}
