@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Recommendations;
+using Melretro.BelreTor.Common.Recommendations;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.State;
 using Melretro.BelreTor.AnalysisEngine.Engine;
 using Melretro.BelreTor.AnalysisEngine.Snapshot.Analyzers;
@@ -203,7 +203,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot
                 try
                 {
                     // The collector is given the server version together with the values 30 and 0.
-                    var collector = new Collectors.PageCompressionCollector(sc.ServerPropertiesCollector.ServerVersion, 30, 0);
+                    var collector = new Collectors.PageCompressionCollector(sc.ServerPropertiesCollector.ServerVersion, 30, 0) { ConnectionInfo = sc.Options.ConnectionInfo };
                     collector.Run(new Collectors.CollectorState(conn));
                     if (collector.Candidates == null)
                     {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Security.Cryptography;
 
 using Melretro.BelreTor.Common.Configuration;
@@ -7,14 +8,18 @@ using Melretro.BelreTor.Common.Resources;
 namespace Melretro.BelreTor.Common.Recommendations
 {
     /// <summary>
-    /// Base of every recommendation: its type gives its ID.
+    /// Base of every recommendation: its type gives its ID. A finding of no class of its own is a
+    /// Recommendation of its type, with the values its description shows.
     /// </summary>
     [Serializable]
-    public abstract class Recommendation : IRecommendation
+    public class Recommendation : IRecommendation
     {
-        protected Recommendation(RecommendationType recommendationType)
+        private readonly object[] _findingValues;
+
+        public Recommendation(RecommendationType recommendationType, params object[] findingValues)
         {
             RecommendationType = recommendationType;
+            _findingValues = findingValues;
         }
 
         public RecommendationType RecommendationType { get; private set; }
@@ -25,11 +30,17 @@ namespace Melretro.BelreTor.Common.Recommendations
         }
 
         /// <summary>
-        /// What was found: the description of the recommendation's type.
+        /// What was found: the description of the recommendation's type, showing the finding's
+        /// values in its {0}, {1}, ... places.
         /// </summary>
         public virtual string FindingText
         {
-            get { return BelreTorResources.GetDescription(ID); }
+            get { return string.Format(CultureInfo.InvariantCulture, BelreTorResources.GetDescription(ID) ?? ID, FindingValues ?? new object[0]); }
+        }
+
+        protected virtual object[] FindingValues
+        {
+            get { return _findingValues; }
         }
 
         public string Category { get; set; }

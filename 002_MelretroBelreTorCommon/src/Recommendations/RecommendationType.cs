@@ -7,6 +7,21 @@ namespace Melretro.BelreTor.Common.Recommendations
     {
         UnfilteredDelete,
         UnionSetAbuse,
-        TwoExpressionCoalesce
+        TwoExpressionCoalesce,
+        MemoryPageLifeExpectancyLow,
+        MemoryGrantsPending,
+        ProcessorUsageHigh,
+        CpuThemes,
+        CpuMultipleInstances,
+        NetworkRetransmitsHigh,
+        MaxServerMemoryNotSet,
+        DiskQueueLengthHigh,
+        PageCompression,
+        BlockingLong,
+        OpenTransactionLong,
+        JobRunningLong,
+        Deadlocks,
+        LoginPasswordPolicyOff,
+        WaitStatsTopWait
     }
 }

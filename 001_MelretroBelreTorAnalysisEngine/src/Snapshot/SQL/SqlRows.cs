@@ -87,29 +87,31 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.SQL
     }
 
     /// <summary>
-    /// An index (or heap, without index name) that page compression would suit (a row of the
-    /// GetCompressionCandidates batch).
+    /// An index (or heap, without index name) that page compression would make much smaller (a
+    /// row of the GetCompressionCandidates batch).
     /// </summary>
     internal class PageCompressionCandidate
     {
         public PageCompressionCandidate(DataRow row)
         {
-            Database = row.ToString("database_name");
-            Schema = row.ToString("schema_name");
-            Table = row.ToString("table_name");
-            Index = row.ToString("index_name");
-            Compression = row.ToString("data_compression_desc");
+            DatabaseName = row.ToString("database_name");
+            SchemaName = row.ToString("schema_name");
+            TableName = row.ToString("table_name");
+            IndexName = row.ToString("index_name");
+            CurrentSizeKB = row.ToLong("current_size_kb");
+            CompressedSizeKB = row.ToLong("compressed_size_kb");
         }
 
-        public string Database { get; private set; }
-        public string Schema { get; private set; }
-        public string Table { get; private set; }
-        public string Index { get; private set; }
+        public string DatabaseName { get; private set; }
+        public string SchemaName { get; private set; }
+        public string TableName { get; private set; }
+        public string IndexName { get; private set; }
+        public long CurrentSizeKB { get; private set; }
 
         /// <summary>
-        /// The compression the index has now (NONE or ROW).
+        /// The size page compression is estimated to bring it to.
         /// </summary>
-        public string Compression { get; private set; }
+        public long CompressedSizeKB { get; private set; }
     }
 
     /// <summary>
