@@ -6,10 +6,8 @@ using System.Diagnostics;
 using System.Linq;
 using BBS.TracerX;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Connection;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Filtering;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Recommendations;
+using Melretro.BelreTor.Common.Recommendations;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.State;
 using Melretro.BelreTor.AnalysisEngine.Batches;
@@ -17,10 +15,11 @@ using Melretro.BelreTor.AnalysisEngine.Cancel;
 using Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers;
 using Melretro.BelreTor.AnalysisEngine.Engine;
 using Melretro.BelreTor.Common;
-using Melretro.BelreTor.Common.Services;
 
 namespace Melretro.BelreTor.AnalysisEngine.DBObject
 {
+    using Snapshot = Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots.Snapshot;
+
     /// <summary>
     /// Runs the database object analysis for one server and collects the snapshots and exceptions
     /// from every child analyzer. Cancel fans out to each child analyzer through

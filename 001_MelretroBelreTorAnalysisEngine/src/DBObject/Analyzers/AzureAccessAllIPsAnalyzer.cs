@@ -5,7 +5,6 @@ using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
 using Melretro.BelreTor.AnalysisEngine.Batches;
-using Melretro.BelreTor.Common.Loggers;
 
 namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
 {

@@ -4,13 +4,11 @@ using System.Data.SqlClient;
 using Melretro.BelreTor.AnalysisEngine.Batches;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Recommendations;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Metrics;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
 
 namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
 {
-    using AnalysisEngine.Analyzers;
 
     /// <summary>
     /// Builds a blocking snapshot and keeps one entry per spid.

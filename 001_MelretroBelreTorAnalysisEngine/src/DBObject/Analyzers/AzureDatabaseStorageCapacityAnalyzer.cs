@@ -3,14 +3,11 @@ using System.Data.SqlClient;
 using Melretro.BelreTor.AnalysisEngine.Batches;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Recommendations;
 
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
 
 namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
 {
-    using AnalysisEngine.Analyzers;
-    using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Metrics;
 
     /// <summary>
     /// Collects storage values from the first column, one per row, into a single snapshot.

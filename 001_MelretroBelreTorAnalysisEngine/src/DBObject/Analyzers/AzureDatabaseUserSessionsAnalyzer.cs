@@ -3,13 +3,10 @@ using System.Data.SqlClient;
 using Melretro.BelreTor.AnalysisEngine.Batches;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Recommendations;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Metrics;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
 
 namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
 {
-    using AnalysisEngine.Analyzers;
 
     /// <summary>
     /// Collects session percentages from the first column, one per row, into a single snapshot.

@@ -4,15 +4,12 @@ using System.Text;
 using Melretro.BelreTor.AnalysisEngine.Batches;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Recommendations;
 
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Metrics;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
 
 
 namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
 {
-    using AnalysisEngine.Analyzers;
 
     /// <summary>
     /// Lists partner server names from the first column, one per row, read from the

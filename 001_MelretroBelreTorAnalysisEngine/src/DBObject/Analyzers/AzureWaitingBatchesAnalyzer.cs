@@ -6,11 +6,10 @@ using System.Linq;
 using BBS.TracerX;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Metrics.WaitingObjects;
+using Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors.WaitingObjects;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
 using Melretro.BelreTor.AnalysisEngine.Batches;
 using Melretro.BelreTor.Common.Helpers;
-using Melretro.BelreTor.Common.Loggers;
 
 namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
 {

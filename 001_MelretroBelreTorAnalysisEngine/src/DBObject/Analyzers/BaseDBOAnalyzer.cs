@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Recommendations;
+using Melretro.BelreTor.Common.Recommendations;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
 using Melretro.BelreTor.AnalysisEngine.Properties;
-using Melretro.BelreTor.AnalysisEngine.Analyzers;
 using Melretro.BelreTor.AnalysisEngine.Batches;
 using BBS.TracerX;
 using Melretro.BelreTor.Common;
@@ -14,6 +13,8 @@ using Melretro.BelreTor.Common;
 
 namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
 {
+    using Snapshot = Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots.Snapshot;
+
     /// <summary>
     /// Base for the database object analyzers: runs one stored query text, hands the reader to
     /// CommandComplete, and collects snapshots, recommendations and exceptions.
@@ -167,27 +168,27 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
                             if (_server.IsAzureServer)
                             {
                                 cmd.Parameters.Add(new SqlParameter("@azure", 1));
-                                cmd.Parameters.Add(new SqlParameter("@aws", 0));
+                                cmd.Parameters.Add(new SqlParameter("@aws", (object)0));
                                 cmd.Parameters.Add(new SqlParameter("@dbname", "master"));
                             }
                             else if (_server.IsAmazonServer)
                             {
-                                cmd.Parameters.Add(new SqlParameter("@azure", 0));
+                                cmd.Parameters.Add(new SqlParameter("@azure", (object)0));
                                 cmd.Parameters.Add(new SqlParameter("@aws", 1));
                                 cmd.Parameters.Add(new SqlParameter("@dbname", "tempdb"));
                             }
                             else
                             {
-                                cmd.Parameters.Add(new SqlParameter("@azure", 0));
-                                cmd.Parameters.Add(new SqlParameter("@aws", 0));
+                                cmd.Parameters.Add(new SqlParameter("@azure", (object)0));
+                                cmd.Parameters.Add(new SqlParameter("@aws", (object)0));
                                 cmd.Parameters.Add(new SqlParameter("@dbname", "tempdb"));
 
                             }
                         }
                         else
                         {
-                            cmd.Parameters.Add(new SqlParameter("@azure", 0));
-                            cmd.Parameters.Add(new SqlParameter("@aws", 0));
+                            cmd.Parameters.Add(new SqlParameter("@azure", (object)0));
+                            cmd.Parameters.Add(new SqlParameter("@aws", (object)0));
                             cmd.Parameters.Add(new SqlParameter("@dbname", "tempdb"));
                         }
                         cmd.CommandTimeout = BatchConstants.DefaultCommandTimeout;

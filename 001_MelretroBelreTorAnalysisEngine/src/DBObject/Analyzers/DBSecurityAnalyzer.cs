@@ -4,7 +4,7 @@ using BBS.TracerX;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
 using Melretro.BelreTor.AnalysisEngine.Batches;
-using Melretro.BelreTor.Common.Loggers;
+using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
 
 namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
 {

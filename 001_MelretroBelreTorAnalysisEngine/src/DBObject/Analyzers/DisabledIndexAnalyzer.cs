@@ -3,10 +3,7 @@ using System.Data.SqlClient;
 
 using BBS.TracerX;
 using Melretro.BelreTor.AnalysisEngine;
-using Melretro.BelreTor.AnalysisEngine.BaseClasses;
-using Melretro.BelreTor.AnalysisEngine.Testing;
 using Melretro.BelreTor.AnalysisEngine.Batches;
-using Melretro.BelreTor.Common.Services;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;

@@ -5,9 +5,6 @@ using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
 using Melretro.BelreTor.AnalysisEngine.Batches;
-using Melretro.BelreTor.AnalysisEngine.Contracts;
-using Melretro.BelreTor.Common.ExceptionHandling;
-using Melretro.BelreTor.Common.Services;
 
 namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
 {

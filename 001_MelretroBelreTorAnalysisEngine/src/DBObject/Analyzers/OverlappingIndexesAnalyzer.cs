@@ -5,14 +5,7 @@ using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
 using Melretro.BelreTor.AnalysisEngine.Batches;
 using System.Data.SqlClient;
 using BBS.TracerX;
-using Melretro.BelreTor.AnalysisEngine.Events;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Recommendations.SQLServer;
 using Melretro.BelreTor.Common;
-using Melretro.BelreTor.Common.Services;
-using Melretro.BelreTor.Common.Metrics;
-using Melretro.BelreTor.Common.Settings.Analysis;
-using Melretro.BelreTor.Common.Settings.Configuration;
-using Melretro.BelreTor.Common.Settings.Theme;
 
 namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
 {

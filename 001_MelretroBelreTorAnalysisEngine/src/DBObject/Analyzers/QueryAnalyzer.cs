@@ -6,8 +6,7 @@ using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
 using Melretro.BelreTor.AnalysisEngine.Batches;
 using System.Data.SqlClient;
 using BBS.TracerX;
-using Melretro.BelreTor.AnalysisEngine.Events;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Recommendations;
+using Melretro.BelreTor.Common.Recommendations;
 using System.Data.Common;
 
 namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers

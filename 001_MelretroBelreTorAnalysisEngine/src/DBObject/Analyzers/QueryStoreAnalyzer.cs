@@ -6,7 +6,6 @@ using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
 using Melretro.BelreTor.AnalysisEngine.Batches;
 using System.Data.SqlClient;
 using BBS.TracerX;
-using Melretro.BelreTor.AnalysisEngine.Events;
 
 namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
 {

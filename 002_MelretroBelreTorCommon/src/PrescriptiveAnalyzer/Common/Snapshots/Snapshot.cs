@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Data;
+using System.Reflection;
 using Melretro.BelreTor.Common.Configuration;
 
 namespace Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots
@@ -24,7 +26,24 @@ namespace Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots
 
         public string ServerName { get; private set; }
 
-        public string DatabaseName { get; protected set; }
+        public string DatabaseName { get; set; }
+
+        /// <summary>
+        /// The rows the snapshot holds: the rows of its tables and the items of its lists.
+        /// </summary>
+        public virtual int RowCount
+        {
+            get
+            {
+                int rows = 0;
+                foreach (PropertyInfo property in GetType().GetProperties())
+                {
+                    object value = typeof(DataTable).IsAssignableFrom(property.PropertyType) || typeof(ICollection).IsAssignableFrom(property.PropertyType) ? property.GetValue(this) : null;
+                    rows += value is DataTable table ? table.Rows.Count : value is ICollection items ? items.Count : 0;
+                }
+                return rows;
+            }
+        }
 
         /// <summary>
         /// An empty table with the given (text) columns, for snapshots whose rows are filled by name.
