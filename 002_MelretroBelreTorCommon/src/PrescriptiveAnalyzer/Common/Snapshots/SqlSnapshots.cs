@@ -168,6 +168,6 @@ namespace Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots
     {
         public AzureQueryStoreDefaultsChangedSnapshot(SqlConnectionInfo info) : base(info) { }
 
-        public DataTable AzureQueryStoreConfig { get; } = Table("ConfigProperty", "ConfigValue", "DefaultConfigValue");
+        public DataTable AzureQueryStoreConfig { get; } = Table("ConfigProperty", "ConfigValue", "DefaultConfigValue", "DatabaseName");
     }
 }
