@@ -253,7 +253,7 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
 
                 try
                 {
-                    using (SqlConnection _newConn = new SqlConnection(cmdParm.Connection.ConnectionString))
+                    using (SqlConnection _newConn = new SqlConnection(_ssnh.Info.ConnectionString))
                     {
                         _newConn.Open();
                         _logX.Info(ClassName + " - Recovery connection created.");
