@@ -9,7 +9,8 @@ namespace Melretro.BelreTor.AnalysisEngine
 {
     /// <summary>
     /// The start: runs the command whose name is the first argument, with the options after it
-    /// (<c>--name value</c>, or <c>--name</c> alone for a switch) set on the command's properties.
+    /// (<c>--name value</c>, or <c>--name</c> alone for a switch) set on the command's properties; a
+    /// word without <c>--</c> sets the property the command names with [DefaultProperty].
     /// </summary>
     public static class Program
     {
@@ -44,18 +45,20 @@ namespace Melretro.BelreTor.AnalysisEngine
         {
             for (int i = 0; i < args.Count; i++)
             {
-                PropertyInfo option = args[i].StartsWith("--") ? command.GetType().GetProperty(args[i].Substring(2), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase) : null;
+                bool named = args[i].StartsWith("--");
+                string name = named ? args[i].Substring(2) : TypeDescriptor.GetDefaultProperty(command)?.Name;
+                PropertyInfo option = name != null ? command.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase) : null;
                 if (option == null)
                 {
                     throw new ArgumentException(string.Format("Unknown option for {0}: {1}", command.Name, args[i]));
                 }
-                if (option.PropertyType == typeof(bool))
+                if (named && option.PropertyType == typeof(bool))
                 {
                     option.SetValue(command, true);
                 }
-                else if (i + 1 < args.Count)
+                else if (!named || i + 1 < args.Count)
                 {
-                    option.SetValue(command, TypeDescriptor.GetConverter(option.PropertyType).ConvertFromInvariantString(args[++i]));
+                    option.SetValue(command, TypeDescriptor.GetConverter(option.PropertyType).ConvertFromInvariantString(named ? args[++i] : args[i]));
                 }
                 else
                 {

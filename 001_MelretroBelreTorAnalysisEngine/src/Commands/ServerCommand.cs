@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Melretro.BelreTor.Common.Configuration;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.State;
 using Microsoft.Test.CommandLineParsing;
@@ -45,6 +46,17 @@ namespace Melretro.BelreTor.AnalysisEngine.Commands
             foreach (var field in values.GetType().GetFields())
             {
                 Console.WriteLine("  {0}: {1}", field.Name, field.GetValue(values));
+            }
+        }
+
+        /// <summary>
+        /// Each exception as "Exception: message (inner message)".
+        /// </summary>
+        protected static void PrintExceptions(IEnumerable<Exception> exceptions)
+        {
+            foreach (Exception ex in exceptions)
+            {
+                Console.WriteLine("Exception: {0}{1}", ex.Message, ex.InnerException == null ? string.Empty : " (" + ex.InnerException.Message + ")");
             }
         }
     }

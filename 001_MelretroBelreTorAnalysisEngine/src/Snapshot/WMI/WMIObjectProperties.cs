@@ -1,13 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using Melretro.BelreTor.Common.RealTime.GridData;
 
 namespace Melretro.BelreTor.AnalysisEngine.Snapshot.WMI
 {
     /// <summary>
-    /// The properties read of one WMI object, by name (without case), as text.
+    /// The properties read of one WMI object, by name (without case), as text; real-time grid rows
+    /// read them through IProvideGridData.
     /// </summary>
-    internal class WMIObjectProperties
+    internal class WMIObjectProperties : IProvideGridData
     {
         private readonly Dictionary<string, string> _props = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
@@ -53,6 +55,20 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.WMI
         public uint GetUInt32(string name)
         {
             return (uint)Math.Min(GetUInt64(name), uint.MaxValue);
+        }
+
+        /// <summary>
+        /// 0 when the property was not read or is not a number.
+        /// </summary>
+        public long GetInt64(string name)
+        {
+            long value;
+            return long.TryParse(GetString(name).Trim(), out value) ? value : 0;
+        }
+
+        public int GetInt32(string name)
+        {
+            return (int)Math.Max(Math.Min(GetInt64(name), int.MaxValue), int.MinValue);
         }
 
         /// <summary>
