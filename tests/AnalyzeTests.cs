@@ -59,6 +59,7 @@ namespace Melretro.BelreTor.Tests
                         "9. CpuThemes [Processor]",
                         "10. PageCompression [I/O] Index IX_Orders_Date of Sales.dbo.Orders takes 819200 KB and would take 307200 KB",
                         "Exception: The SELECT permission was denied on the object 'sysjobactivity'",
+                        "Database objects: FragmentedIndexesSnapshot Sales 2",
                         "Server state: Severe"
                     })
                     {
@@ -89,7 +90,7 @@ namespace Melretro.BelreTor.Tests
                 Assert.Equal(0, run.Code);
                 Assert.Contains("PageLifeExpectancy: 900", run.Out);
             }
-            string[] requests = File.ReadAllLines(log).Where(l => l.Contains("\"@dbname\"")).ToArray();
+            string[] requests = File.ReadAllLines(log).Where(l => l.Contains("\"@azure\"")).ToArray();
             File.Delete(log);
             Assert.Contains(requests, r => r.Contains("AS SQLServerServiceAccount"));
             Assert.All(requests, r => Assert.Contains("\"@azure\":\"1\",\"@aws\":\"0\",\"@dbname\":\"master\"", r));

@@ -8,7 +8,8 @@ namespace Melretro.BelreTor.AnalysisEngine.Batches
     /// Finds the text of an analysis batch for a server version. A batch may exist once per
     /// version, its name then ending in the year of the first version it is for (e.g.
     /// DBProperties2012); the newest one not above the server's version is taken, else the batch
-    /// without a year.
+    /// without a year, else none (null): the server's version has no such batch, and a collector
+    /// given none runs nothing.
     /// </summary>
     public static class BatchFinder
     {
@@ -46,12 +47,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Batches
                     return batch;
                 }
             }
-            string plain = BatchResources.ResourceManager.GetString(name, BatchResources.Culture);
-            if (plain == null)
-            {
-                throw new ArgumentException(string.Format("No batch {0} for server version {1}", name, ver), "name");
-            }
-            return plain;
+            return BatchResources.ResourceManager.GetString(name, BatchResources.Culture);
         }
 
         #region WMI through the server

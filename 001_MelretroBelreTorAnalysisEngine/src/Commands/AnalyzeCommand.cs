@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Melretro.BelreTor.AnalysisEngine.DBObject;
 using Melretro.BelreTor.AnalysisEngine.Snapshot;
 using Melretro.BelreTor.Common.Recommendations;
 using Melretro.BelreTor.Common.Values;
@@ -10,8 +11,9 @@ namespace Melretro.BelreTor.AnalysisEngine.Commands
 {
     /// <summary>
     /// Analyzes a server: collects snapshots of it over <c>--minutes</c>, prints what the
-    /// collection found of the server and its metrics, analyzes the snapshot, and saves and prints
-    /// the results: each recommendation, every exception and the server's state.
+    /// collection found of the server and its metrics, analyzes the snapshot, analyzes the objects
+    /// of every database and prints what each rule found, and saves and prints the results: each
+    /// recommendation, every exception and the server's state.
     /// </summary>
     internal class AnalyzeCommand : ServerCommand
     {
@@ -23,7 +25,8 @@ namespace Melretro.BelreTor.AnalysisEngine.Commands
             Progress progress = new Progress();
             progress.ProgressChanged += status => Console.WriteLine("Progress {0}% {1}", ((Pair<int, string>)status).First, ((Pair<int, string>)status).Second);
             progress.SetMonitoringTime(TimeSpan.FromMinutes(Minutes));
-            SnapshotCollectorOptions options = new SnapshotCollectorOptions(GetPrintingState())
+            var state = GetPrintingState();
+            SnapshotCollectorOptions options = new SnapshotCollectorOptions(state)
             {
                 ConnectionInfo = GetConnectionInfo(),
                 TotalMinutes = Minutes
@@ -44,26 +47,33 @@ namespace Melretro.BelreTor.AnalysisEngine.Commands
                 {
                     exceptions.Add(ex);
                 }
-                progress.SetComplete();
                 List<IRecommendation> recommendations = analyzer.GetRecommendations().ToList();
                 exceptions.AddRange(analyzer.GetExceptions());
+
+                // The database object analysis changes the connection info it is given.
+                DBObjectAnalyzer dbo = new DBObjectAnalyzer();
+                dbo.Analyze(new DBObjectAnalyzerOptions(state) { ConnectionInfo = GetConnectionInfo() }, progress);
+                progress.SetComplete();
+                foreach (var snapshot in dbo.GetSnapshots())
+                {
+                    Console.WriteLine("Database objects: {0} {1} {2}", snapshot.GetType().Name, snapshot.DatabaseName, snapshot.RowCount);
+                }
+                recommendations.AddRange(dbo.GetRecommendations());
+                exceptions.AddRange(dbo.GetExceptions());
                 // The engine numbers the recommendations: a recommendation's rank is its place.
                 for (int i = 0; i < recommendations.Count; i++)
                 {
                     ((Recommendation)recommendations[i]).RankID = i + 1;
                 }
                 AnalysisResults results = new AnalysisResults(options.ConnectionInfo.InstanceName, start, DateTime.Now, recommendations, exceptions,
-                    new AnalysisValues { SnapshotMetrics = collector.Metrics, RanSnapshotAnalysis = true });
+                    new AnalysisValues { SnapshotMetrics = collector.Metrics, RanSnapshotAnalysis = true, RanDBObjectAnalysis = true });
                 string file = results.Save();
 
                 foreach (IRecommendation r in recommendations)
                 {
                     Console.WriteLine("{0}. {1} [{2}] {3}", r.RankID, r.ID, r.Category, r.FindingText);
                 }
-                foreach (Exception ex in exceptions)
-                {
-                    Console.WriteLine("Exception: {0}{1}", ex.Message, ex.InnerException == null ? string.Empty : " (" + ex.InnerException.Message + ")");
-                }
+                PrintExceptions(exceptions);
                 Console.WriteLine("Server state: {0}", results.ServerState);
                 Console.WriteLine("Saved: {0}", file);
             }
