@@ -15,9 +15,26 @@ using Xunit;
 namespace Melretro.BelreTor.Tests
 {
     /// <summary>The Analyze command against the SQL Server stand-in, and the rules its collection and analysis rest on.</summary>
-    public class AnalyzeTests
+    public class AnalyzeTests : IDisposable
     {
         internal const string Password = "Sample-Passw0rd";
+
+        private readonly string _results = Path.Combine(Path.GetTempPath(), "analyze-test-" + Guid.NewGuid().ToString("N"));
+        private readonly string _oldResults = CommonSettings.Default.AnalysisResultsFolder;
+
+        public AnalyzeTests()
+        {
+            CommonSettings.Default.AnalysisResultsFolder = _results;
+        }
+
+        public void Dispose()
+        {
+            CommonSettings.Default.AnalysisResultsFolder = _oldResults;
+            if (Directory.Exists(_results))
+            {
+                Directory.Delete(_results, true);
+            }
+        }
 
         internal static string DataFolder(string name)
         {
@@ -27,55 +44,44 @@ namespace Melretro.BelreTor.Tests
         [Fact]
         public void AnalyzeCollectsAnalyzesAndSavesTheServer()
         {
-            string results = Path.Combine(Path.GetTempPath(), "analyze-test-" + Guid.NewGuid().ToString("N"));
-            string oldResults = CommonSettings.Default.AnalysisResultsFolder;
-            CommonSettings.Default.AnalysisResultsFolder = results;
-            try
+            using (StandInServer server = new StandInServer(DataFolder("Analyze")))
             {
-                using (StandInServer server = new StandInServer(DataFolder("Analyze")))
-                {
-                    // Long enough for the 30-second collectors to take their closing sample.
-                    var run = StartTests.Run("Analyze", "--server", server.DataSource, "--user", "sa", "--password", Password, "--minutes", "0.6");
+                // Long enough for the 30-second collectors to take their closing sample.
+                var run = StartTests.Run("Analyze", "--server", server.DataSource, "--user", "sa", "--password", Password, "--minutes", "0.6");
 
-                    Assert.Equal(0, run.Code);
-                    foreach (string line in new[]
-                    {
-                        "ActiveNetworkCards: 1", "TotalNetworkBandwidth: 1000000000", "AllowedProcessorCount: 2",
-                        "TotalMaxClockSpeed: 4800", "TotalNumberOfLogicalProcessors: 8", "TotalPhysicalMemory: 25769803776",
-                        "MaxServerMemory: 12288", "WindowsVersion: 10.0 (14393)",
-                        "ProcessorUsagePercent: 70", "ProcessorUsagePercentHigh: 80", "RetransmitPercent: 5",
-                        "AverageDiskQueueLength: 3", "AverageDiskQueueLengthHigh: 5", "AverageDiskQueueLengthHighName: D:",
-                        "PageLifeExpectancy: 250", "BlockingProcessCount: 2", "LongestBlockingTimeInSeconds: 12",
-                        "LongestRunningTransactionInSeconds: 95",
-                        "1. MemoryPageLifeExpectancyLow [Memory] Page life expectancy is 250 seconds",
-                        "2. MemoryGrantsPending [Memory] On average 1 queries",
-                        "3. ProcessorUsageHigh [Processor] The processors were 70% busy on average (the busiest one 80%)",
-                        "4. NetworkRetransmitsHigh [Network] 5% of the TCP segments",
-                        // XE_TIMER_EVENT waited most, but is excluded: of the rest, 30000 of 35000 ms.
-                        "5. WaitStatsTopWait [Waits] PAGEIOLATCH_SH (I/O) took 85.7% of the wait time",
-                        "6. WaitStatsTopWait [Waits] WRITELOG (Transaction Log) took 11.4%",
-                        "7. WaitStatsTopWait [Waits] CXPACKET (Other) took 2.9%",
-                        "8. CpuMultipleInstances [Processor] 2 SQL Server instances",
-                        "9. CpuThemes [Processor]",
-                        "10. PageCompression [I/O] Index IX_Orders_Date of Sales.dbo.Orders takes 819200 KB and would take 307200 KB",
-                        "Exception: The SELECT permission was denied on the object 'sysjobactivity'",
-                        "Database objects: FragmentedIndexesSnapshot Sales 2",
-                        "Server state: Severe"
-                    })
-                    {
-                        Assert.Contains(line, run.Out);
-                    }
-                    Assert.DoesNotContain("XE_TIMER_EVENT", run.Out);
-                    AnalysisResults saved = AnalysisResults.LoadFile(Directory.GetFiles(results, "*.sdr").Single());
-                    Assert.Equal(10, saved.RecommendationCount);
-                    Assert.Equal(ServerState.Severe, saved.ServerState);
-                    Assert.Equal(250UL, saved.AnalysisValues.SnapshotMetrics.PageLifeExpectancy);
+                Assert.Equal(0, run.Code);
+                foreach (string line in new[]
+                {
+                    "ActiveNetworkCards: 1", "TotalNetworkBandwidth: 1000000000", "AllowedProcessorCount: 2",
+                    "TotalMaxClockSpeed: 4800", "TotalNumberOfLogicalProcessors: 8", "TotalPhysicalMemory: 25769803776",
+                    "MaxServerMemory: 12288", "WindowsVersion: 10.0 (14393)",
+                    "ProcessorUsagePercent: 70", "ProcessorUsagePercentHigh: 80", "RetransmitPercent: 5",
+                    "AverageDiskQueueLength: 3", "AverageDiskQueueLengthHigh: 5", "AverageDiskQueueLengthHighName: D:",
+                    "PageLifeExpectancy: 250", "BlockingProcessCount: 2", "LongestBlockingTimeInSeconds: 12",
+                    "LongestRunningTransactionInSeconds: 95",
+                    "1. MemoryPageLifeExpectancyLow [Memory] Page life expectancy is 250 seconds",
+                    "2. MemoryGrantsPending [Memory] On average 1 queries",
+                    "3. ProcessorUsageHigh [Processor] The processors were 70% busy on average (the busiest one 80%)",
+                    "4. NetworkRetransmitsHigh [Network] 5% of the TCP segments",
+                    // XE_TIMER_EVENT waited most, but is excluded: of the rest, 30000 of 35000 ms.
+                    "5. WaitStatsTopWait [Waits] PAGEIOLATCH_SH (I/O) took 85.7% of the wait time",
+                    "6. WaitStatsTopWait [Waits] WRITELOG (Transaction Log) took 11.4%",
+                    "7. WaitStatsTopWait [Waits] CXPACKET (Other) took 2.9%",
+                    "8. CpuMultipleInstances [Processor] 2 SQL Server instances",
+                    "9. CpuThemes [Processor]",
+                    "10. PageCompression [I/O] Index IX_Orders_Date of Sales.dbo.Orders takes 819200 KB and would take 307200 KB",
+                    "Exception: The SELECT permission was denied on the object 'sysjobactivity'",
+                    "Database objects: FragmentedIndexesSnapshot Sales 2",
+                    "Server state: Severe"
+                })
+                {
+                    Assert.Contains(line, run.Out);
                 }
-            }
-            finally
-            {
-                CommonSettings.Default.AnalysisResultsFolder = oldResults;
-                Directory.Delete(results, true);
+                Assert.DoesNotContain("XE_TIMER_EVENT", run.Out);
+                AnalysisResults saved = AnalysisResults.LoadFile(Directory.GetFiles(_results, "*.sdr").Single());
+                Assert.Equal(10, saved.RecommendationCount);
+                Assert.Equal(ServerState.Severe, saved.ServerState);
+                Assert.Equal(250UL, saved.AnalysisValues.SnapshotMetrics.PageLifeExpectancy);
             }
         }
 

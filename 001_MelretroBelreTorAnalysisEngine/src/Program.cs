@@ -10,7 +10,8 @@ namespace Melretro.BelreTor.AnalysisEngine
     /// <summary>
     /// The start: runs the command whose name is the first argument, with the options after it
     /// (<c>--name value</c>, or <c>--name</c> alone for a switch) set on the command's properties; a
-    /// word without <c>--</c> sets the property the command names with [DefaultProperty].
+    /// word without <c>--</c> sets the property the command names with [DefaultProperty] (or, for a
+    /// list, is added to it).
     /// </summary>
     public static class Program
     {
@@ -55,6 +56,10 @@ namespace Melretro.BelreTor.AnalysisEngine
                 if (named && option.PropertyType == typeof(bool))
                 {
                     option.SetValue(command, true);
+                }
+                else if (!named && option.GetValue(command) is List<string> words)
+                {
+                    words.Add(args[i]);
                 }
                 else if (!named || i + 1 < args.Count)
                 {

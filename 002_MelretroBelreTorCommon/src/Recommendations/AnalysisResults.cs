@@ -226,6 +226,11 @@ namespace Melretro.BelreTor.Common.Recommendations
 
     public Melretro.BelreTor.Common.Values.AnalysisValues AnalysisValues { get; private set; }
 
+    /// <summary>
+    /// The file the results were saved to or loaded from; its state file lies beside it.
+    /// </summary>
+    internal string FilePath { get; private set; }
+
     #endregion Properties
 
     #region Helper Methods
@@ -514,6 +519,7 @@ namespace Melretro.BelreTor.Common.Recommendations
             File.Delete(file); // should never happen, but just in case.
           }
           Log.DebugFormat("Create file: {0}", file);
+          FilePath = file;
           FileStream fs = new FileStream(file, FileMode.Create, FileAccess.Write);
           BinaryWriter writer = null; // deferred close below
           try
@@ -658,7 +664,9 @@ namespace Melretro.BelreTor.Common.Recommendations
           
           {
             Log.Debug("Deserialize AnalysisResults");
-            return ApplicationHelper.Deserialize(resultsBytes, true) as AnalysisResults;
+            AnalysisResults results = ApplicationHelper.Deserialize(resultsBytes, true) as AnalysisResults;
+            results.FilePath = filePath;
+            return results;
           }
         }
         finally

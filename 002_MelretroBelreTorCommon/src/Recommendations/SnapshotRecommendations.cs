@@ -6,7 +6,7 @@ namespace Melretro.BelreTor.Common.Recommendations
     /// An index (or heap) that page compression would make much smaller.
     /// </summary>
     [Serializable]
-    public class PageCompressionRecommendation : Recommendation
+    public class PageCompressionRecommendation : Recommendation, IProvideTableName
     {
         public PageCompressionRecommendation() : base(RecommendationType.PageCompression)
         {
@@ -23,6 +23,21 @@ namespace Melretro.BelreTor.Common.Recommendations
         public string IndexName { get; set; }
         public long CurrentSizeKB { get; set; }
         public long CompressedSizeKB { get; set; }
+
+        string IProvideDatabase.Database
+        {
+            get { return DatabaseName; }
+        }
+
+        string IProvideTableName.Schema
+        {
+            get { return SchemaName; }
+        }
+
+        string IProvideTableName.Table
+        {
+            get { return TableName; }
+        }
 
         protected override object[] FindingValues
         {
