@@ -8,7 +8,8 @@ namespace Melretro.BelreTor.AnalysisEngine.Commands
 {
     /// <summary>
     /// A command that works on a server: <c>--server host[,port]</c>, <c>--user</c> and
-    /// <c>--password</c> (SQL login).
+    /// <c>--password</c> (SQL login); for an Amazon RDS server, <c>--accesskey</c> and
+    /// <c>--secretkey</c> (AWS credentials).
     /// </summary>
     internal abstract class ServerCommand : Command
     {
@@ -18,9 +19,13 @@ namespace Melretro.BelreTor.AnalysisEngine.Commands
 
         public string Password { get; set; }
 
+        public string AccessKey { get; set; }
+
+        public string SecretKey { get; set; }
+
         protected SqlConnectionInfo GetConnectionInfo()
         {
-            return new SqlConnectionInfo { InstanceName = Server, UserName = User, Password = Password };
+            return new SqlConnectionInfo { InstanceName = Server, UserName = User, Password = Password, AccessKey = AccessKey, SecretKey = SecretKey };
         }
 
         /// <summary>

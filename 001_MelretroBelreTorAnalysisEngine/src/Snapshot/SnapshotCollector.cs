@@ -579,6 +579,18 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot
                     WMIPerfDiskLogicalDiskCollector.GetHighAverageDiskQueueLength(out Metrics.AverageDiskQueueLengthHighName);
             }
 
+            // An Amazon RDS server has no WMI: its processor and disk queue come from CloudWatch.
+            if (IsValid(this.RDSCPUUtilizationCollector))
+            {
+                Metrics.ProcessorUsagePercent = Metrics.ProcessorUsagePercentHigh = RDSCPUUtilizationCollector.CPUUtilization;
+            }
+
+            if (IsValid(this.RDSDiskQueueDepthCollector))
+            {
+                Metrics.AverageDiskQueueLength = Metrics.AverageDiskQueueLengthHigh = RDSDiskQueueDepthCollector.DiskQueueDepth;
+                Metrics.AverageDiskQueueLengthHighName = IsValid(this.RDSDBInstanceCollector) ? RDSDBInstanceCollector.RDSDBInstances.InstanceName : null;
+            }
+
             if (this.SampledServerResourcesCollector != null)
             {
                 Metrics.PageLifeExpectancy = SampledServerResourcesCollector.LastPageLifeExpectancy;

@@ -12,7 +12,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Analyzers
 
         protected override void Analyze(SnapshotCommonRecommendations common, SnapshotCollector sc)
         {
-            if (Collected(sc.WMIPerfDiskLogicalDiskCollector) && sc.Metrics.AverageDiskQueueLengthHigh >= 10)
+            if ((Collected(sc.WMIPerfDiskLogicalDiskCollector) || Collected(sc.RDSDiskQueueDepthCollector)) && sc.Metrics.AverageDiskQueueLengthHigh >= 10)
             {
                 Add(RecommendationType.DiskQueueLengthHigh, sc.Metrics.AverageDiskQueueLengthHighName, sc.Metrics.AverageDiskQueueLengthHigh);
                 common.PageCompression = true;

@@ -12,7 +12,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Analyzers
 
         protected override void Analyze(SnapshotCommonRecommendations common, SnapshotCollector sc)
         {
-            if (Collected(sc.WMIPerfOSProcessorCollector) && sc.Metrics.ProcessorUsagePercent >= 50)
+            if ((Collected(sc.WMIPerfOSProcessorCollector) || Collected(sc.RDSCPUUtilizationCollector)) && sc.Metrics.ProcessorUsagePercent >= 50)
             {
                 Add(RecommendationType.ProcessorUsageHigh, sc.Metrics.ProcessorUsagePercent, sc.Metrics.ProcessorUsagePercentHigh);
                 common.ThemesService = true;

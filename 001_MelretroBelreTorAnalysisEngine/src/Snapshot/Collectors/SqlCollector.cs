@@ -129,7 +129,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors {
 					}
 
 					// Only a SqlException leads to recovery. Any other exception is logged and
-					// swallowed, so the next scheduled run still happens.
+					// kept as the collector's, and the next scheduled run still happens.
 					try {
 						RunCommand(conn);
 					} catch (SqlException se) {
@@ -143,6 +143,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors {
 						}
 					} catch (Exception e) {
 						ExceptionLogger.Log(_logX, ClassName + ".RunInternal() Exception ", e);
+						AddException(e);
 					}
 				} finally {
 				}

@@ -16,6 +16,14 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors.CloudCollectors
     {
         private RDSCPUUtilizationSnapshot _snapshot;
 
+        /// <summary>
+        /// The mean CPU utilization (percent) of the last hour.
+        /// </summary>
+        public double CPUUtilization
+        {
+            get { return _snapshot.CPUUtilization; }
+        }
+
         public RDSCPUUtilizationCollector(ServerVersion ver, int interval, int max)
         {
             _snapshot = new RDSCPUUtilizationSnapshot(this.ServerName);

@@ -18,6 +18,14 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors.CloudCollectors
 
         private RDSDiskQueueDepthSnapshot _snapshot;
 
+        /// <summary>
+        /// The mean disk queue depth of the last hour.
+        /// </summary>
+        public double DiskQueueDepth
+        {
+            get { return _snapshot.DiskQueueDepth; }
+        }
+
         #endregion
 
         public RDSDiskQueueDepthCollector(ServerVersion ver, int interval, int max)
