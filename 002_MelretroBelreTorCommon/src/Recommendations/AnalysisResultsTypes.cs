@@ -79,6 +79,22 @@ namespace Melretro.BelreTor.Common.Recommendations
         }
 
         public int RankID { get; private set; }
+
+        public bool OptimizationInProgress { get; set; }
+
+        /// <summary>
+        /// The fix ran (with or without an error).
+        /// </summary>
+        public bool OptimizationComplete { get; set; }
+
+        /// <summary>
+        /// The undo ran without an error.
+        /// </summary>
+        public bool OptimizationUndone { get; set; }
+
+        public Exception OptimizationException { get; set; }
+
+        public Exception UndoOptimizationException { get; set; }
     }
 
     /// <summary>

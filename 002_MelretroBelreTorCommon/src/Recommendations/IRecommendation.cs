@@ -12,5 +12,7 @@ namespace Melretro.BelreTor.Common.Recommendations
         int ImpactFactor { get; }
         int ComputedRankFactor { get; }
         int RankID { get; }
+        bool IsScriptGeneratorProvider { get; }
+        bool IsUndoScriptGeneratorProvider { get; }
     }
 }

@@ -50,6 +50,16 @@ namespace Melretro.BelreTor.Common.Recommendations
         public int ComputedRankFactor { get; set; }
 
         public int RankID { get; set; }
+
+        public bool IsScriptGeneratorProvider
+        {
+            get { return this is IScriptGeneratorProvider; }
+        }
+
+        public bool IsUndoScriptGeneratorProvider
+        {
+            get { return this is IUndoScriptGeneratorProvider; }
+        }
     }
 
     /// <summary>

@@ -22,6 +22,8 @@ namespace Melretro.BelreTor.Common.Recommendations
         JobRunningLong,
         Deadlocks,
         LoginPasswordPolicyOff,
-        WaitStatsTopWait
+        WaitStatsTopWait,
+        RDS_INSTANCE_PUBLIC_ACCESS,
+        RDS_INSTANCE_MULTI_AVAILABILITY
     }
 }

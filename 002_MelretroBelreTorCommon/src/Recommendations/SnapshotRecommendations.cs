@@ -1,4 +1,5 @@
 using System;
+using Melretro.BelreTor.Common.Configuration;
 
 namespace Melretro.BelreTor.Common.Recommendations
 {
@@ -6,7 +7,7 @@ namespace Melretro.BelreTor.Common.Recommendations
     /// An index (or heap) that page compression would make much smaller.
     /// </summary>
     [Serializable]
-    public class PageCompressionRecommendation : Recommendation
+    public class PageCompressionRecommendation : Recommendation, IScriptGeneratorProvider, IScriptGenerator, IUndoScriptGeneratorProvider, IUndoScriptGenerator
     {
         public PageCompressionRecommendation() : base(RecommendationType.PageCompression)
         {
@@ -27,6 +28,54 @@ namespace Melretro.BelreTor.Common.Recommendations
         protected override object[] FindingValues
         {
             get { return new object[] { DatabaseName, SchemaName, TableName, IndexName, CurrentSizeKB, CompressedSizeKB }; }
+        }
+
+        public bool IsScriptRunnable
+        {
+            get { return true; }
+        }
+
+        public bool IsUndoScriptRunnable
+        {
+            get { return true; }
+        }
+
+        public IScriptGenerator GetScriptGenerator()
+        {
+            return this;
+        }
+
+        public IUndoScriptGenerator GetUndoScriptGenerator()
+        {
+            return this;
+        }
+
+        /// <summary>
+        /// Rebuilds the index (or the heap) with page compression.
+        /// </summary>
+        public string GetTSqlFix(SqlConnectionInfo connectionInfo)
+        {
+            return GetRebuild("PAGE");
+        }
+
+        /// <summary>
+        /// Rebuilds the index (or the heap) as it was found: without compression.
+        /// </summary>
+        public string GetTSqlUndo(SqlConnectionInfo connectionInfo)
+        {
+            return GetRebuild("NONE");
+        }
+
+        private string GetRebuild(string compression)
+        {
+            string table = Quote(DatabaseName) + "." + Quote(SchemaName) + "." + Quote(TableName);
+            return (string.IsNullOrEmpty(IndexName) ? "ALTER TABLE " + table : "ALTER INDEX " + Quote(IndexName) + " ON " + table)
+                + " REBUILD WITH (DATA_COMPRESSION = " + compression + ");";
+        }
+
+        private static string Quote(string name)
+        {
+            return "[" + name.Replace("]", "]]") + "]";
         }
     }
 
