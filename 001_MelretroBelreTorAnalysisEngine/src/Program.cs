@@ -10,7 +10,8 @@ namespace Melretro.BelreTor.AnalysisEngine
     /// <summary>
     /// The start: runs the command whose name is the first argument, with the options after it
     /// (<c>--name value</c>, or <c>--name</c> alone for a switch) set on the command's properties; a
-    /// word without <c>--</c> sets the property the command names with [DefaultProperty].
+    /// word without <c>--</c> sets the property the command names with [DefaultProperty] or, if that
+    /// property is a list of strings, is added to it, so that it receives the words in order.
     /// </summary>
     public static class Program
     {
@@ -55,6 +56,10 @@ namespace Melretro.BelreTor.AnalysisEngine
                 if (named && option.PropertyType == typeof(bool))
                 {
                     option.SetValue(command, true);
+                }
+                else if (!named && option.PropertyType == typeof(List<string>))
+                {
+                    ((List<string>)option.GetValue(command)).Add(args[i]);
                 }
                 else if (!named || i + 1 < args.Count)
                 {

@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using Melretro.BelreTor.Common;
+using Melretro.BelreTor.Common.Recommendations;
+using Melretro.BelreTor.Common.Values;
+using SqlServerStandIn;
+using Xunit;
+
+namespace Melretro.BelreTor.Tests
+{
+    /// <summary>The Optimize and Undo commands on a saved analysis, against the SQL Server stand-in.</summary>
+    public class OptimizeTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "optimize-test-" + Guid.NewGuid().ToString("N"));
+        private readonly string _oldFolder = CommonSettings.Default.AnalysisResultsFolder;
+        private readonly string _file;
+
+        public OptimizeTests()
+        {
+            CommonSettings.Default.AnalysisResultsFolder = _folder;
+            List<IRecommendation> recommendations = new List<IRecommendation>
+            {
+                new CpuThemesRecommendation { RankID = 1 },
+                new PageCompressionRecommendation { RankID = 2, DatabaseName = "Sales", SchemaName = "dbo", TableName = "Orders", IndexName = "IX_Orders_Date" },
+                new PageCompressionRecommendation { RankID = 3, DatabaseName = "Sales", SchemaName = "dbo", TableName = "Order]Lines", IndexName = "" },
+                new PageCompressionRecommendation { RankID = 4, DatabaseName = "Sales", SchemaName = "dbo", TableName = "Locked", IndexName = "PK_Locked" }
+            };
+            // Saved as Analyze saves it; the commands find it by its name in the results folder.
+            _file = Path.GetFileName(new AnalysisResults("standin", DateTime.Now, DateTime.Now, recommendations, new List<Exception>(), new AnalysisValues()).Save());
+        }
+
+        public void Dispose()
+        {
+            CommonSettings.Default.AnalysisResultsFolder = _oldFolder;
+            Directory.Delete(_folder, true);
+        }
+
+        /// <summary>Runs the command on recommendation n; returns its run and the batches the stand-in logged.</summary>
+        private (int Code, string Out, string Err, string[] Batches) Run(string command, int n)
+        {
+            string log = Path.Combine(_folder, Guid.NewGuid().ToString("N") + ".log");
+            (int Code, string Out, string Err) run;
+            using (StandInServer server = new StandInServer(AnalyzeTests.DataFolder("Optimize"), log))
+            {
+                run = StartTests.Run(command, _file, n.ToString(), "--server", server.DataSource, "--user", "sa", "--password", AnalyzeTests.Password);
+            }
+            string[] requests = File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+            return (run.Code, run.Out, run.Err, requests.Select(l => JsonDocument.Parse(l).RootElement)
+                .Where(e => e.GetProperty("kind").GetString() == "batch").Select(e => e.GetProperty("text").GetString()).ToArray());
+        }
+
+        [Fact]
+        public void OptimizeThenUndoRebuildsTheIndexAndRecordsTheOutcome()
+        {
+            var optimize = Run("Optimize", 2);
+
+            Assert.Equal(0, optimize.Code);
+            string batch = Assert.Single(optimize.Batches);
+            Assert.StartsWith(" set lock_timeout 20000;", batch);
+            Assert.EndsWith("ALTER INDEX [IX_Orders_Date] ON [Sales].[dbo].[Orders] REBUILD WITH (DATA_COMPRESSION = PAGE);", batch.TrimEnd());
+            Assert.Equal("OptimizationBeginStep -: Starting optimization\nOptimizationBeginStep 2: \nOptimizationEndStep 2: \nOptimizationFinish -: Optimization complete\n" +
+                "Recorded for 2: complete True, undone False, error: none\n", optimize.Out);
+
+            var undo = Run("Undo", 2);
+
+            Assert.Equal(0, undo.Code);
+            Assert.EndsWith("ALTER INDEX [IX_Orders_Date] ON [Sales].[dbo].[Orders] REBUILD WITH (DATA_COMPRESSION = NONE);", Assert.Single(undo.Batches).TrimEnd());
+            Assert.Contains("Recorded for 2: complete False, undone True, error: none", undo.Out);
+        }
+
+        [Fact]
+        public void AHeapIsRebuiltThroughItsTableWithEveryNameQuoted()
+        {
+            var run = Run("Optimize", 3);
+
+            Assert.Equal(0, run.Code);
+            Assert.EndsWith("\nALTER TABLE [Sales].[dbo].[Order]]Lines] REBUILD WITH (DATA_COMPRESSION = PAGE);", Assert.Single(run.Batches).TrimEnd());
+        }
+
+        [Theory]
+        [InlineData("Optimize", 1, "Recommendation 1 (CpuThemes) has no script to run.")]
+        [InlineData("Undo", 9, "No recommendation 9.")]
+        public void ARecommendationWithoutAScriptIsReportedAndNothingIsSent(string command, int n, string message)
+        {
+            var run = Run(command, n);
+
+            Assert.Equal(1, run.Code);
+            Assert.Equal(message + "\n", run.Err);
+            Assert.Equal("", run.Out);
+            Assert.Empty(run.Batches);
+        }
+
+        [Fact]
+        public void AFailingBatchEndsInAnErrorStatusWithTheServersMessage()
+        {
+            var run = Run("Optimize", 4);
+
+            Assert.Equal(1, run.Code);
+            Assert.Contains("OptimizationEndStep 4: Lock request time out period exceeded.", run.Out);
+            Assert.Contains("Recorded for 4: complete True, undone False, error: Lock request time out period exceeded.", run.Out);
+        }
+    }
+}
