@@ -39,13 +39,13 @@ namespace Melretro.BelreTor.Tests
         }
 
         /// <summary>Runs the command on recommendation n; returns its run and the batches the stand-in logged.</summary>
-        private (int Code, string Out, string Err, string[] Batches) Run(string command, int n)
+        private (int Code, string Out, string Err, string[] Batches) Run(string command, int n, string password = AnalyzeTests.Password)
         {
             string log = Path.Combine(_folder, Guid.NewGuid().ToString("N") + ".log");
             (int Code, string Out, string Err) run;
             using (StandInServer server = new StandInServer(AnalyzeTests.DataFolder("Optimize"), log))
             {
-                run = StartTests.Run(command, _file, n.ToString(), "--server", server.DataSource, "--user", "sa", "--password", AnalyzeTests.Password);
+                run = StartTests.Run(command, _file, n.ToString(), "--server", server.DataSource, "--user", "sa", "--password", password);
             }
             string[] requests = File.Exists(log) ? File.ReadAllLines(log) : new string[0];
             return (run.Code, run.Out, run.Err, requests.Select(l => JsonDocument.Parse(l).RootElement)
@@ -93,14 +93,18 @@ namespace Melretro.BelreTor.Tests
             Assert.Empty(run.Batches);
         }
 
-        [Fact]
-        public void AFailingBatchEndsInAnErrorStatusWithTheServersMessage()
+        [Theory]
+        // The server refuses the batch: the recommendation's status carries the server's message.
+        [InlineData(4, AnalyzeTests.Password, "OptimizationEndStep 4: Lock request time out period exceeded.",
+            "Recorded for 4: complete True, undone False, error: Lock request time out period exceeded.")]
+        // The engine cannot connect: the run reports an error and the recommendation stays as it was.
+        [InlineData(2, "wrong", "OptimizationError -: Login failed for user 'sa'.", "Recorded for 2: complete False, undone False, error: none")]
+        public void AFailureEndsInAnErrorStatusWithTheServersMessage(int n, string password, params string[] expected)
         {
-            var run = Run("Optimize", 4);
+            var run = Run("Optimize", n, password);
 
             Assert.Equal(1, run.Code);
-            Assert.Contains("OptimizationEndStep 4: Lock request time out period exceeded.", run.Out);
-            Assert.Contains("Recorded for 4: complete True, undone False, error: Lock request time out period exceeded.", run.Out);
+            Assert.All(expected, line => Assert.Contains(line, run.Out));
         }
     }
 }
