@@ -10,8 +10,8 @@ namespace Melretro.BelreTor.AnalysisEngine
     /// <summary>
     /// The start: runs the command whose name is the first argument, with the options after it
     /// (<c>--name value</c>, or <c>--name</c> alone for a switch) set on the command's properties; a
-    /// word without <c>--</c> sets the property the command names with [DefaultProperty] (or, for a
-    /// list, is added to it).
+    /// word without <c>--</c> sets the property the command names with [DefaultProperty] or, if that
+    /// property is a list of strings, is added to it, so that it receives the words in order.
     /// </summary>
     public static class Program
     {
@@ -57,9 +57,9 @@ namespace Melretro.BelreTor.AnalysisEngine
                 {
                     option.SetValue(command, true);
                 }
-                else if (!named && option.GetValue(command) is List<string> words)
+                else if (!named && option.PropertyType == typeof(List<string>))
                 {
-                    words.Add(args[i]);
+                    ((List<string>)option.GetValue(command)).Add(args[i]);
                 }
                 else if (!named || i + 1 < args.Count)
                 {
