@@ -52,6 +52,13 @@ namespace Melretro.BelreTor.Tests
                 .Where(e => e.GetProperty("kind").GetString() == "batch").Select(e => e.GetProperty("text").GetString()).ToArray());
         }
 
+        /// <summary>The outcome of recommendation n as a later run reads it back from the results' state file.</summary>
+        private RecommendationExecutionStatus ReadBack(int n)
+        {
+            AnalysisResults results = AnalysisResults.LoadFile(_file);
+            return results.GetExecutionStatus(results.Recommendations.Single(r => r.RankID == n));
+        }
+
         [Fact]
         public void OptimizeThenUndoRebuildsTheIndexAndRecordsTheOutcome()
         {
@@ -63,12 +70,14 @@ namespace Melretro.BelreTor.Tests
             Assert.EndsWith("ALTER INDEX [IX_Orders_Date] ON [Sales].[dbo].[Orders] REBUILD WITH (DATA_COMPRESSION = PAGE);", batch.TrimEnd());
             Assert.Equal("OptimizationBeginStep -: Starting optimization\nOptimizationBeginStep 2: \nOptimizationEndStep 2: \nOptimizationFinish -: Optimization complete\n" +
                 "Recorded for 2: complete True, undone False, error: none\n", optimize.Out);
+            Assert.True(ReadBack(2).OptimizationComplete);
 
             var undo = Run("Undo", 2);
 
             Assert.Equal(0, undo.Code);
             Assert.EndsWith("ALTER INDEX [IX_Orders_Date] ON [Sales].[dbo].[Orders] REBUILD WITH (DATA_COMPRESSION = NONE);", Assert.Single(undo.Batches).TrimEnd());
             Assert.Contains("Recorded for 2: complete False, undone True, error: none", undo.Out);
+            Assert.True(ReadBack(2).OptimizationUndone);
         }
 
         [Fact]
@@ -105,6 +114,7 @@ namespace Melretro.BelreTor.Tests
 
             Assert.Equal(1, run.Code);
             Assert.All(expected, line => Assert.Contains(line, run.Out));
+            Assert.Equal(expected[1].EndsWith("none") ? null : "Lock request time out period exceeded.", ReadBack(n).OptimizationException?.Message);
         }
     }
 }
