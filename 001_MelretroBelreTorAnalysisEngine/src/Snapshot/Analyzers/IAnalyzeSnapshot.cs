@@ -67,6 +67,11 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Analyzers
             _recommendations.Add(new Recommendation(type, values) { Category = _category });
         }
 
+        protected void Add(Recommendation recommendation)
+        {
+            _recommendations.Add(recommendation);
+        }
+
         /// <summary>
         /// The collector ran and read its data.
         /// </summary>
