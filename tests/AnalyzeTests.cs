@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Melretro.BelreTor.AnalysisEngine;
+using Melretro.BelreTor.AnalysisEngine.Snapshot;
 using Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors;
 using Melretro.BelreTor.AnalysisEngine.Snapshot.SQL;
 using Melretro.BelreTor.Common;
@@ -9,6 +11,7 @@ using Melretro.BelreTor.Common.Configuration;
 using Melretro.BelreTor.Common.Recommendations;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
+using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.State;
 using SqlServerStandIn;
 using Xunit;
 
@@ -86,7 +89,7 @@ namespace Melretro.BelreTor.Tests
         }
 
         [Fact]
-        public void AnAzureServerIsAnalyzedWithoutWmiThroughMaster()
+        public void AQuietAzureServerIsAnalyzedWithoutWmiThroughMasterAndGivesNoFindings()
         {
             string log = Path.GetTempFileName();
             using (StandInServer server = new StandInServer(DataFolder("Analyze"), log))
@@ -95,12 +98,42 @@ namespace Melretro.BelreTor.Tests
 
                 Assert.Equal(0, run.Code);
                 Assert.Contains("PageLifeExpectancy: 900", run.Out);
+                Assert.Contains("Server state: Good", run.Out);
+                Assert.DoesNotContain("ProcessorUsageHigh", run.Out);
+                Assert.DoesNotContain("Cpu", run.Out);
+                Assert.DoesNotContain("PageCompression", run.Out);
             }
             string[] requests = File.ReadAllLines(log).Where(l => l.Contains("\"@azure\"")).ToArray();
             File.Delete(log);
             Assert.Contains(requests, r => r.Contains("AS SQLServerServiceAccount"));
             Assert.All(requests, r => Assert.Contains("\"@azure\":\"1\",\"@aws\":\"0\",\"@dbname\":\"master\"", r));
             Assert.DoesNotContain(requests, r => r.Contains("@wmiNamespace") || r.Contains("FROM sys.master_files"));
+        }
+
+        /// <summary>
+        /// Each analyzer's threshold, as AnalysisResults scores the server state: just below it no
+        /// finding, at it the finding (CPU 49/50%, retransmits 3.9/4%, disk queue 9.9/10, page
+        /// life expectancy 300/299 s, blocking 30/31 s, an open transaction 3600/3601 s).
+        /// </summary>
+        [Theory]
+        [InlineData("Below", new string[0])]
+        [InlineData("At", new[] { "BlockingLong", "DiskQueueLengthHigh", "MemoryPageLifeExpectancyLow", "NetworkRetransmitsHigh", "OpenTransactionLong", "ProcessorUsageHigh" })]
+        public void AnalyzersFindAtTheirThresholds(string edge, string[] findings)
+        {
+            using (StandInServer server = new StandInServer(DataFolder(Path.Combine("Edges", edge))))
+            using (SnapshotCollector collector = new SnapshotCollector())
+            {
+                SnapshotCollectorOptions options = new SnapshotCollectorOptions(new AnalysisState())
+                {
+                    ConnectionInfo = new SqlConnectionInfo { InstanceName = server.DataSource, UserName = "sa", Password = Password },
+                    IsRealTime = true
+                };
+                collector.Start(options);
+                SnapshotAnalyzer analyzer = new SnapshotAnalyzer();
+                analyzer.Analyze(collector, new Progress());
+
+                Assert.Equal(findings, analyzer.GetRecommendations().Select(r => r.ID).Where(id => !id.StartsWith("WaitStats")).OrderBy(id => id));
+            }
         }
 
         [Fact]
