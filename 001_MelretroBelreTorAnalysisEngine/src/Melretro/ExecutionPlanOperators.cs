@@ -1,5 +1,5 @@
 using System;
-using Common = Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
+using Common = Melretro.BelreTor.Common;
 
 namespace Melretro
 {

@@ -3,7 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.ShowPlan;
+using Melretro.BelreTor.Common.ShowPlan;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.WorkLoad.Stats;
 
 #endregion

@@ -1,4 +1,4 @@
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.ShowPlan;
+using Melretro.BelreTor.Common.ShowPlan;
 using RTAE = Melretro.BelreTor.AnalysisEngine.RealTime;
 
 

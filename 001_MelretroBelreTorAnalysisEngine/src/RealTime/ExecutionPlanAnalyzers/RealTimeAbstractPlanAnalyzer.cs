@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Recommendations;
-using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.ShowPlan;
+using Melretro.BelreTor.Common.Recommendations;
+using Melretro.BelreTor.Common.ShowPlan;
 using Melretro.BelreTor.Common;
 using System.Threading;
 using BBS.TracerX;
