@@ -81,9 +81,9 @@ namespace Melretro.BelreTor.Tests
             };
             foreach (var c in cases)
             {
-                var analyzer = new PlanRecorder { Keep = c.Keep };
-                analyzer.Analyze("batch", xml, plan);
-                Assert.Equal(c.Walked, analyzer.Plans);
+                var recorder = new PlanRecorder { Keep = c.Keep };
+                ((IRealTimeAnalyzePlan)recorder).Analyze("batch", xml, plan);
+                Assert.Equal(c.Walked, recorder.Plans);
             }
 
             // The operator walk goes into a user procedure, not into a system one.

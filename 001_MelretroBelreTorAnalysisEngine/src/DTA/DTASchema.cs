@@ -163,21 +163,6 @@ namespace Melretro.BelreTor.AnalysisEngine.DTA
     [XmlTypeAttribute(Namespace = "http://schemas.microsoft.com/sqlserver/2004/07/dta")]
     public class DatabaseDetailsType
     {
-
-        private string nameField;
-
-        /// <remarks/>
-        public string Name
-        {
-            get
-            {
-                return this.nameField;
-            }
-            set
-            {
-                this.nameField = value;
-            }
-        }
     }
 
     /// <remarks/>
@@ -222,15 +207,6 @@ namespace Melretro.BelreTor.AnalysisEngine.DTA
 
         /// <remarks/>
         IDX_IV,
-
-        /// <remarks/>
-        IDX,
-
-        /// <remarks/>
-        IV,
-
-        /// <remarks/>
-        NCL_IDX,
     }
 
     /// <remarks/>
@@ -242,12 +218,6 @@ namespace Melretro.BelreTor.AnalysisEngine.DTA
 
         /// <remarks/>
         NONE,
-
-        /// <remarks/>
-        FULL,
-
-        /// <remarks/>
-        ALIGNED,
     }
 
     /// <remarks/>
@@ -259,18 +229,6 @@ namespace Melretro.BelreTor.AnalysisEngine.DTA
 
         /// <remarks/>
         NONE,
-
-        /// <remarks/>
-        ALL,
-
-        /// <remarks/>
-        ALIGNED,
-
-        /// <remarks/>
-        IDX,
-
-        /// <remarks/>
-        CL_IDX,
     }
 
     /// <remarks/>
@@ -282,11 +240,5 @@ namespace Melretro.BelreTor.AnalysisEngine.DTA
 
         /// <remarks/>
         OFF,
-
-        /// <remarks/>
-        ON,
-
-        /// <remarks/>
-        MIXED,
     }
 }
