@@ -35,11 +35,11 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.WMI
     internal class WMIPerfOSProcessorSnapshots : WMIPerfRawDataSnapshots<WMIPerfOSProcessor>
     {
         /// <summary>
-        /// Percent of the time the processor was busy; 0 until there are two samples.
+        /// Percent of the time the processor was busy; 0 until time has passed between two samples.
         /// </summary>
         public int AvgCpu
         {
-            get { return Count > 1 ? (int)Math.Round((1 - Fraction(p => p.PercentProcessorTime)) * 100) : 0; }
+            get { return HasInterval ? (int)Math.Round((1 - Fraction(p => p.PercentProcessorTime)) * 100) : 0; }
         }
 
         public int AvgPrivilegedTime

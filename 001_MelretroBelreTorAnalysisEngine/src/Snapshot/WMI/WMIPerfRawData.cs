@@ -48,6 +48,14 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.WMI
             get { return Count > 1 ? (double)this[Count - 1].Timestamp_Sys100NS - this[0].Timestamp_Sys100NS : 0; }
         }
 
+        /// <summary>
+        /// Time passed between the first and the newest sample, so counters can be turned into values.
+        /// </summary>
+        public bool HasInterval
+        {
+            get { return Ticks > 0; }
+        }
+
         private double Delta(Func<T, ulong> counter)
         {
             return (double)counter(this[Count - 1]) - counter(this[0]);
