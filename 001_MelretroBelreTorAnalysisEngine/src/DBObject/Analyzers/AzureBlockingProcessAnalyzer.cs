@@ -82,9 +82,7 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
                             else continue;
                         }
 
-                        // The new entry stores no fields from the row, so its BlockedWait is
-                        // whatever BlockingProcess sets by default.
-                        blocker = new BlockingProcess();
+                        blocker = new BlockingProcess() { BlockedWait = datareader.ToLong("waittime") };
                         _blockers.Add(spid, blocker);
                     }
                     snapshots.Add(snapshot);
