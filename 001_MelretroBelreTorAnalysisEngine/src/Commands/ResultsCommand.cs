@@ -16,41 +16,41 @@ namespace Melretro.BelreTor.AnalysisEngine.Commands
     /// <c>groom</c> deletes the analyses older than the history limit; <c>delete file</c> deletes
     /// one. A file is a path, or a name in the results folder.
     /// </summary>
-    [DefaultProperty("Arguments")]
+    [DefaultProperty("Words")]
     internal class ResultsCommand : Command
     {
-        public List<string> Arguments { get; } = new List<string>();
+        public List<string> Words { get; } = new List<string>();
 
         public string Filter { get; set; }
 
         public override void Execute()
         {
-            string action = Arguments.Count == 0 ? "list" : Arguments[0].ToLowerInvariant();
+            string action = Words.Count == 0 ? "list" : Words[0].ToLowerInvariant();
             try
             {
-                if (action == "list" && Arguments.Count == 0)
+                if (action == "list" && Words.Count == 0)
                 {
                     List();
                 }
-                else if (action == "show" && Arguments.Count == 2)
+                else if (action == "show" && Words.Count == 2)
                 {
-                    Show(AnalysisResults.LoadFile(Arguments[1]));
+                    Show(AnalysisResults.LoadFile(Words[1]));
                 }
-                else if (action == "flag" && Arguments.Count == 3)
+                else if (action == "flag" && Words.Count == 3)
                 {
-                    AnalysisResults results = AnalysisResults.LoadFile(Arguments[1]);
-                    IRecommendation r = results.Recommendations.First(x => x.RankID == int.Parse(Arguments[2]));
+                    AnalysisResults results = AnalysisResults.LoadFile(Words[1]);
+                    IRecommendation r = results.Recommendations.First(x => x.RankID == int.Parse(Words[2]));
                     results.SetFlagged(r, true);
                     Console.WriteLine("Recommendation {0} flagged.", r.RankID);
                 }
-                else if (action == "groom" && Arguments.Count == 1)
+                else if (action == "groom" && Words.Count == 1)
                 {
                     Console.WriteLine("{0} analysis results deleted.", AnalysisResults.GroomResults());
                 }
-                else if (action == "delete" && Arguments.Count == 2)
+                else if (action == "delete" && Words.Count == 2)
                 {
-                    AnalysisResults.DeleteAnalysisResults(Path.Combine(Common.CommonSettings.Default.GetAnalysisResultsFolder(), Arguments[1]));
-                    Console.WriteLine("Deleted {0}.", Arguments[1]);
+                    AnalysisResults.DeleteAnalysisResults(Path.Combine(Common.CommonSettings.Default.GetAnalysisResultsFolder(), Words[1]));
+                    Console.WriteLine("Deleted {0}.", Words[1]);
                 }
                 else
                 {
@@ -60,7 +60,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Commands
             }
             catch (Exception ex)
             {
-                Console.Error.WriteLine("{0} refused: {1}", string.Join(" ", Arguments), ex.Message);
+                Console.Error.WriteLine("{0} refused: {1}", string.Join(" ", Words), ex.Message);
                 Environment.ExitCode = 1;
             }
         }
