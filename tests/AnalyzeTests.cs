@@ -81,6 +81,9 @@ namespace Melretro.BelreTor.Tests
                     Assert.Contains(line, run.Out);
                 }
                 Assert.DoesNotContain("XE_TIMER_EVENT", run.Out);
+                // A finished run ends at 100%, and is not reported as cancelled.
+                Assert.Contains("Progress 100%", run.Out);
+                Assert.DoesNotContain("Cancelled by user", run.Out);
                 AnalysisResults saved = AnalysisResults.LoadFile(Directory.GetFiles(_results, "*.sdr").Single());
                 Assert.Equal(10, saved.RecommendationCount);
                 Assert.Equal(ServerState.Severe, saved.ServerState);

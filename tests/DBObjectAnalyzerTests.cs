@@ -119,10 +119,10 @@ namespace Melretro.BelreTor.Tests
             Assert.Empty(run.Analyzer.GetExceptions());
             // The server's own firewall and Query Store rules first, then the Azure set and the index rules per database.
             Assert.Equal(4, run.Requests.Count(r => r.GetProperty("kind").GetString() == "rpc" && r.GetProperty("database").GetString() == "master"));
-            Assert.Equal(30, run.Rules("Orders").Count);
+            Assert.Equal(29, run.Rules("Orders").Count);
             Assert.All(run.Requests.Where(r => r.GetProperty("kind").GetString() == "rpc" && !r.GetProperty("text").GetString().Contains("OBJECT_SCHEMA_NAME")),
                 r => Assert.Equal("1 0 master", Parameters(r)));
-            Assert.Equal(new[] { "AzureAccessAllIPsSnapshot 1", "AzureAccessAllIPsSnapshot 1", "AzureDatabaseDTUCapacitySnapshot 3",
+            Assert.Equal(new[] { "AzureAccessAllIPsSnapshot 1", "AzureDatabaseDTUCapacitySnapshot 3",
                 "AzureQueryStoreDefaultsChangedSnapshot 2", "FragmentedIndexesSnapshot 1" }, run.Findings("Orders"));
             Assert.DoesNotContain(run.Snapshots, s => s is DBSecuritySnapshot || s is BackupAndRecoverySnapshot || s is EnterpriseDatabaseSnapshot);
 
@@ -156,7 +156,8 @@ namespace Melretro.BelreTor.Tests
             Assert.Equal(208, failure.Number);
             Assert.Equal(2, run.Requests.Count(r => r.GetProperty("text").GetString().Contains("sys.dm_db_index_physical_stats")));
             Assert.DoesNotContain(run.Snapshots, s => s is FragmentedIndexesSnapshot);
-            Assert.Equal(new[] { "IndexContentionSnapshot 1" }, run.Findings("Sales"));
+            // No exact duplicate index: the partial duplicate that follows is still read.
+            Assert.Equal(new[] { "IndexContentionSnapshot 1", "OverlappingIndexesSnapshot 1" }, run.Findings("Sales"));
             // The server started less than 6 days ago: no high index update rule.
             Assert.Equal(18, run.Rules("Sales").Count);
             Assert.DoesNotContain(run.Snapshots, s => s is HighIndexUpdatesSnapshot);

@@ -59,6 +59,7 @@ namespace Melretro.BelreTor.AnalysisEngine
       }
 
       private bool cancelled;
+      private bool cancelledByUser;
       internal Progress()
       {
          pctComplete = 0;
@@ -69,7 +70,7 @@ namespace Melretro.BelreTor.AnalysisEngine
       public void SetComplete()
       {
          // Setting cancelled forces the next update to 100% and stops the timer from rescheduling
-         // itself, before the timer is disposed.
+         // itself, before the timer is disposed. Only Cancel names the step as cancelled by the user.
          cancelled = true;
          UpdatePercentComplete();
          timer.Dispose();
@@ -85,6 +86,7 @@ namespace Melretro.BelreTor.AnalysisEngine
          using (Log.DebugCall("Cancel"))
          {
             cancelled = true;
+            cancelledByUser = true;
          }
       }
 
@@ -242,7 +244,7 @@ namespace Melretro.BelreTor.AnalysisEngine
          {
             step = stepName == null ? string.Empty : stepName;
          }
-         if (cancelled)
+         if (cancelledByUser)
          {
             step = "Cancelled by user";
          }

@@ -366,9 +366,6 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject
                 yield return new AzurePublicNetworkAccessAnalyzer(ver, conn, ssnh);
                 yield return new AzureDatabaseUserSessionsAnalyzer(ver, conn, ssnh);
                 yield return new AzureQueryStoreDefaultsChangedAnalyzer(ver, conn, ssnh);
-                // AzureAccessAllIPsAnalyzer is yielded twice, so on Azure the rule runs twice for
-                // each database.
-                yield return new AzureAccessAllIPsAnalyzer(ver, conn, ssnh);
             }
             else
             {

@@ -29,9 +29,8 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
         }
 
         /// <summary>
-        /// Result sets come in pairs: exact duplicates, then partial duplicates. The outer loop
-        /// repeats while the current set has rows, so several pairs can be read in turn. A
-        /// duplicate set with no rows ends the loop, even if later sets hold data.
+        /// Result sets come in pairs: exact duplicates, then partial duplicates. The first pair is
+        /// always read; the loop repeats while the next exact duplicate set has rows.
         /// </summary>
         private void InterpretOverlappingIndexes(SqlDataReader datareader)
         {
@@ -41,7 +40,7 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
                 try
                 {
                     oi = new OverlappingIndexesSnapshot(_ssnh.Info);
-                    while (datareader.HasRows)
+                    do
                     {
                         while (datareader.Read())
                         {
@@ -113,7 +112,7 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
                         // Advances past the partial set so the outer HasRows test looks at the
                         // next pair. When the sets run out, HasRows is false and the loop stops.
                         datareader.NextResult();
-                    }
+                    } while (datareader.HasRows);
 
                     // The snapshot is added only if every row was read. Any failure skips it and
                     // records the exception instead.
