@@ -133,6 +133,8 @@ namespace Melretro.BelreTor.Tests
             Assert.Equal("Billing", run.Snapshots.OfType<FragmentedIndexesSnapshot>().Single().FragmentedIndexes.Rows[0]["Schema"]);
             Assert.Equal(new object[] { "AllowAll", "0.0.0.0", "255.255.255.255", "Orders" },
                 run.Snapshots.OfType<AzureAccessAllIPsSnapshot>().First(s => s.DatabaseName == "Orders").AzureAccessServerIPs.Rows[0].ItemArray);
+            // The blockers the rule read are kept in its snapshot.
+            Assert.Equal(new object[] { 61, 12500L, 3 }, run.Snapshots.OfType<BlockingProcessSnapshot>().Single().BlockingProcess.Rows[0].ItemArray);
         }
 
         [Fact]
@@ -151,15 +153,15 @@ namespace Melretro.BelreTor.Tests
             Assert.DoesNotContain(run.Requests, r => r.GetProperty("database").GetString() == "Archive" && r.GetProperty("kind").GetString() != "login");
             Assert.Contains("Skipping database Archive.", run.States);
 
-            // The failing rule is tried again on a new connection, then recorded; the rules after it still run.
+            // The failing rule is tried again on a new connection with the same values, then recorded; the rules after it still run.
             SqlException failure = Assert.IsType<SqlException>(Assert.Single(run.Analyzer.GetExceptions()));
             Assert.Equal(208, failure.Number);
-            Assert.Equal(2, run.Requests.Count(r => r.GetProperty("text").GetString().Contains("sys.dm_db_index_physical_stats")));
+            Assert.Equal(new[] { "0 0 tempdb", "0 0 tempdb" }, run.Requests.Where(r => r.GetProperty("text").GetString().Contains("sys.dm_db_index_physical_stats")).Select(Parameters));
             Assert.DoesNotContain(run.Snapshots, s => s is FragmentedIndexesSnapshot);
             // No exact duplicate index: the partial duplicate that follows is still read.
             Assert.Equal(new[] { "IndexContentionSnapshot 1", "OverlappingIndexesSnapshot 1" }, run.Findings("Sales"));
-            // The server started less than 6 days ago: no high index update rule.
-            Assert.Equal(18, run.Rules("Sales").Count);
+            // The server started less than 6 days ago: no high index update rule (18 rules, the failing one sent twice).
+            Assert.Equal(19, run.Rules("Sales").Count);
             Assert.DoesNotContain(run.Snapshots, s => s is HighIndexUpdatesSnapshot);
         }
     }

@@ -38,9 +38,10 @@ namespace Melretro.BelreTor.Tests
                 var run = StartTests.Run("RealTime", "network", "--server", server.DataSource, "--user", "sa", "--password", AnalyzeTests.Password);
 
                 Assert.Equal(0, run.Code);
-                // Two seconds apart: 250000 bytes received, 50000 sent; _Total is left out.
+                // Two seconds apart: 250000 bytes received, 50000 sent; _Total is left out; Ethernet 3, new in the second sample, has no rate yet.
                 Assert.Equal("Ethernet 1: received 125000 B/s, sent 25000 B/s, total 150000 B/s, bandwidth 1000000000 bit/s\n" +
-                    "Ethernet 2: received 1000 B/s, sent 500 B/s, total 1500 B/s, bandwidth 100000000 bit/s\n", run.Out);
+                    "Ethernet 2: received 1000 B/s, sent 500 B/s, total 1500 B/s, bandwidth 100000000 bit/s\n" +
+                    "Ethernet 3: received 0 B/s, sent 0 B/s, total 0 B/s, bandwidth 10000000 bit/s\n", run.Out);
             }
         }
 

@@ -40,7 +40,8 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject
 
         /// <summary>
         /// Sets the flag before raising the event, so any loop that checks IsCancelled stops even
-        /// when a handler throws.
+        /// when a handler throws. Each analyzer is told on its own, so one that throws does not
+        /// keep the others from hearing of the cancel.
         /// </summary>
         public void Cancel()
         {
@@ -51,14 +52,17 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject
 
                 // A handler may throw if its analyzer was already cancelled and its connection is
                 // closed while busy. That exception is dropped so Cancel itself never fails.
-                try
+                foreach (EventHandler handler in this.NotifyCancelRequested.GetInvocationList())
                 {
-                    this.NotifyCancelRequested(this, EventArgs.Empty);
-                }
-                catch (Exception)
-                {
-                    //could happen in rare circumstances where one analyzer has already been cancelled on its own and we're notifying all
-                    //it says a connection cannot be Reset when it is closed while busy in BatchExecutor. We can ignore this exception.
+                    try
+                    {
+                        handler(this, EventArgs.Empty);
+                    }
+                    catch (Exception)
+                    {
+                        //could happen in rare circumstances where one analyzer has already been cancelled on its own and we're notifying all
+                        //it says a connection cannot be Reset when it is closed while busy in BatchExecutor. We can ignore this exception.
+                    }
                 }
             }
         }
@@ -77,11 +81,12 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject
                 // This is set before any connection is opened, so the connection string built
                 // later for each database also enables multiple result sets.
                 op.ConnectionInfo.MultipleActiveResultSets = true;
+                bool failed = false;
 
                 try
                 {
                     op.UpdateState(AnalysisStateType.RecommendationAnalysisRunning, String.Format("Connecting to {0}...", op.ConnectionInfo.InstanceName), 0, 100);
-                    var conn = SQLHelper.GetConnection(op.ConnectionInfo);
+                    using var conn = SQLHelper.GetConnection(op.ConnectionInfo);
                     op.UpdateState(AnalysisStateType.RecommendationAnalysisRunning, "Connection complete.", 0, 100);
 
                     _logX.Debug("DBPropertiesAnalyzer start...");
@@ -160,8 +165,7 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject
                     _dbs = dboa.Databases;
                     _logX.Debug("DBPropertiesAnalyzer complete.");
 
-                    // Throwing here lands in the outer catch. That records a "Database object
-                    // analyzer failed" exception and then sets the cancelled state.
+                    // Throwing here ends the analysis; the cancelled state is set below.
                     if (IsCancelled)
                     {
                         ThrowOperationCancelled();
@@ -185,8 +189,8 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject
                     int analyzerCount = analyzers.Count;
                     int dbCount = 0;
                     // Work is sized as analyzers times databases. Blocked databases and Amazon
-                    // "model" databases still count toward it, but only analyzed databases call
-                    // AnalysisWorkCompleted. Example: 20 analyzers and 5 databases add 100 units.
+                    // "model" databases count toward it too, and complete their share when skipped.
+                    // Example: 20 analyzers and 5 databases add 100 units.
                     progress.AddAnalysisWork(analyzerCount * _dbs.Count);
                     progress.AnalysisWorkCompleted(100);//for the initial preliminary work above.
 
@@ -197,6 +201,7 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject
                         //skipping model if amazon
                         if (_server != null && _server.IsAmazonServer && (db == "model"))
                         {
+                            progress.AnalysisWorkCompleted(analyzerCount);
                             continue;
                         }
                         dbCount++;
@@ -215,12 +220,12 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject
 
                         progress.SetStepName("Analyzing database objects for '" + db + "'");
 
-                        // The connection is opened even for a blocked database. A blocked database
-                        // also gets no AnalysisWorkCompleted call.
+                        // The connection is opened even for a blocked database.
                         if (op.IsDatabaseBlocked(db))
                         {
                             _logX.InfoFormat("Database {0} is being blocked.  Skipping to the next database.", db);
                             op.UpdateState(AnalysisStateType.RecommendationAnalysisRunning, String.Format("Skipping database {0}.", db), dbCount - 1, _dbs.Count);
+                            progress.AnalysisWorkCompleted(analyzerCount);
                             continue;
                         }
 
@@ -269,19 +274,24 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject
 
                     _logX.Info("Completed all dbo analyzers.");
                 }
+                catch (OperationCanceledException) when (IsCancelled)
+                {
+                    // A user stop is no failure: it is reported below.
+                }
                 catch (Exception ex)
                 {
+                    failed = true;
                     AddException("Database object analyzer failed.", ex);
                     op.CancelState(AnalysisStateType.RecommendationAnalysisRunning, String.Format("Database object analysis failed with message: {0}.", ex.Message));
                 }
 
-                // This runs after a failure too. A cancel overrides the state. Otherwise
-                // "Completed" is reported even after an error.
+                // This runs after a failure too. A cancel overrides the state; after a failure
+                // the failed state stays.
                 if (IsCancelled)
                 {
                     op.CancelState(AnalysisStateType.RecommendationAnalysisRunning, String.Format("User stopped analysis early."));
                 }
-                else
+                else if (!failed)
                 {
                     op.UpdateState(AnalysisStateType.RecommendationAnalysisRunning, "Completed database object analysis.", 100, 100);
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.SqlClient;
 using Melretro.BelreTor.AnalysisEngine.Batches;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
@@ -61,20 +62,21 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
             {
                 try
                 {
-                    // The snapshot gets no rows; it is added even when the reader is empty.
+                    // The snapshot keeps the whole result; it is added even when the reader is empty.
                     BlockingProcessSnapshot snapshot =
-                        new BlockingProcessSnapshot(_ssnh.Info.InstanceName);
+                        new BlockingProcessSnapshot(_ssnh.Info.InstanceName) { BlockingProcess = new DataTable() };
+                    snapshot.BlockingProcess.Load(datareader);
 
-                    while (datareader.Read())
+                    foreach (DataRow row in snapshot.BlockingProcess.Rows)
                     {
-                        var spid = datareader.ToInt32("spid");
+                        var spid = row.ToInt32("spid");
                         BlockingProcess blocker;
                         // For a repeated spid, the existing entry is replaced only if this row's
                         // waittime is greater than the stored BlockedWait; otherwise the row is
                         // skipped.
                         if (_blockers.TryGetValue(spid, out blocker))
                         {
-                            var wait = datareader.ToLong("waittime");
+                            var wait = row.ToLong("waittime");
                             if (wait > blocker.BlockedWait)
                             {
                                 _blockers.Remove(spid);
@@ -82,7 +84,7 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
                             else continue;
                         }
 
-                        blocker = new BlockingProcess() { BlockedWait = datareader.ToLong("waittime") };
+                        blocker = new BlockingProcess() { BlockedWait = row.ToLong("waittime") };
                         _blockers.Add(spid, blocker);
                     }
                     snapshots.Add(snapshot);

@@ -262,6 +262,7 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
                         {
                             cmd.CommandType = System.Data.CommandType.Text;
                             cmd.CommandTimeout = BatchConstants.DefaultCommandTimeout;
+                            foreach (ICloneable parameter in cmdParm.Parameters) cmd.Parameters.Add(parameter.Clone());
                             _logX.Info(ClassName + " - Recovery command created.");
 
                             using (SqlDataReader datareader = cmd.ExecuteReader())

@@ -139,6 +139,8 @@ namespace Melretro.BelreTor.AnalysisEngine.RealTime.Collectors
                     mergedRes.Add(d2[indexOfD1InD2]);
                 }
             }
+            // Instances new in the second list are kept as they are.
+            mergedRes.AddRange(d2.Where(gridData => !mergedRes.Contains(gridData)));
 
             return mergedRes;
         }

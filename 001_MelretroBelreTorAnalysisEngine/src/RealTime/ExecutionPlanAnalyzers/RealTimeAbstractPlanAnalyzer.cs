@@ -241,7 +241,7 @@ namespace Melretro.BelreTor.AnalysisEngine.RealTime.ExecutionPlanAnalyzers {
         /// </summary>
         protected void CheckCancel(){
             // Only sees a pending Thread.Abort on the current thread.
-            if (Thread.CurrentThread.ThreadState == ThreadState.AbortRequested) {
+            if ((Thread.CurrentThread.ThreadState & ThreadState.AbortRequested) != 0) {
                 throw new OperationCanceledException();
             }
         }

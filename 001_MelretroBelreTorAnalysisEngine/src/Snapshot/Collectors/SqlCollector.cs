@@ -238,8 +238,8 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors {
 		/// <param name="info"></param>
 		/// <param name="sqlEx"></param>
 		private void RecoverFromSqlException(SqlConnectionInfo info, SqlException sqlEx) {
-			// Recovery opens its own connection. It runs the text without the @azure, @aws and
-			// @dbname parameters and with the unwidened CommandTimeout.
+			// Recovery opens its own connection. It runs the text with the same @azure, @aws and
+			// @dbname parameters as RunCommand and with the unwidened CommandTimeout.
 			using (Logger.CallEnder ender = _logX.InfoCall(string.Format(ClassName + ".RecoverFromSqlException({0})", sqlEx.Message))) {
 
 				if (info == null) return;
@@ -251,6 +251,9 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors {
 						using (SqlCommand cmd = new SqlCommand(_cmdText, conn)) {
 							cmd.CommandType = System.Data.CommandType.Text;
 							cmd.CommandTimeout = CommandTimeout;
+							cmd.Parameters.Add(new SqlParameter("@azure", _server != null && _server.IsAzureServer ? 1 : 0));
+							cmd.Parameters.Add(new SqlParameter("@aws", _server != null && !_server.IsAzureServer && _server.IsAmazonServer ? 1 : 0));
+							cmd.Parameters.Add(new SqlParameter("@dbname", _server != null && _server.IsAzureServer ? "master" : "tempdb"));
 
 							_logX.Info(ClassName + " - Recovery command created.");
 
