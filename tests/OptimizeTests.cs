@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
+using Melretro.BelreTor.AnalysisEngine.Engine;
 using Melretro.BelreTor.Common;
+using Melretro.BelreTor.Common.Audit;
+using Melretro.BelreTor.Common.Configuration;
 using Melretro.BelreTor.Common.Recommendations;
 using Melretro.BelreTor.Common.Values;
 using SqlServerStandIn;
@@ -87,6 +90,37 @@ namespace Melretro.BelreTor.Tests
 
             Assert.Equal(0, run.Code);
             Assert.EndsWith("\nALTER TABLE [Sales].[dbo].[Order]]Lines] REBUILD WITH (DATA_COMPRESSION = PAGE);", Assert.Single(run.Batches).TrimEnd());
+        }
+
+        [Fact]
+        public void ARunAfterACancelledOneAppliesEveryRecommendationOfTheEngine()
+        {
+            // The command gives the engine one recommendation; the engine takes a list, as here.
+            AnalysisResults results = AnalysisResults.LoadFile(_file);
+            string log = Path.Combine(_folder, "engine.log");
+            List<int> ended = new List<int>();
+            using (StandInServer server = new StandInServer(AnalyzeTests.DataFolder("Optimize"), log))
+            {
+                OptimizationConfiguration config = new OptimizationConfiguration { ConnectionInfo = new SqlConnectionInfo { InstanceName = server.DataSource, UserName = "sa", Password = AnalyzeTests.Password } };
+                config.StatusChanged += (id, status, data) =>
+                {
+                    if (status == OptimizationStatus.OptimizationEndStep) lock (ended) ended.Add(((RecommendationExecutionStatus)data).RankID);
+                };
+                OptimizationEngine engine = new OptimizationEngine(config, results.Recommendations.Where(r => r.RankID == 2 || r.RankID == 3));
+                engine.Run();
+                engine.Cancel();
+                engine.Wait();
+                lock (ended) ended.Clear();
+
+                engine.Run();
+                engine.Wait();
+            }
+
+            Assert.Equal(new[] { 2, 3 }, ended);
+            string[] batches = File.ReadAllLines(log).Select(l => JsonDocument.Parse(l).RootElement)
+                .Where(e => e.GetProperty("kind").GetString() == "batch").Select(e => e.GetProperty("text").GetString().TrimEnd()).ToArray();
+            Assert.EndsWith("ON [Sales].[dbo].[Orders] REBUILD WITH (DATA_COMPRESSION = PAGE);", batches[batches.Length - 2]);
+            Assert.EndsWith("[Sales].[dbo].[Order]]Lines] REBUILD WITH (DATA_COMPRESSION = PAGE);", batches[batches.Length - 1]);
         }
 
         [Theory]

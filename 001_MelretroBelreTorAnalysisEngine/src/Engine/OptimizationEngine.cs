@@ -105,10 +105,10 @@ namespace Melretro.BelreTor.AnalysisEngine.Engine
             config.FireStatusChanged(result, o);
             if (OptimizationStatus.OptimizationFinish == result)
             {
-                // Waiters in Wait are released here, before IsRunning turns false, so a caller
-                // woken by the event can still briefly see IsRunning as true.
-                _completeEvent.Set();
+                // IsRunning turns false before waiters in Wait are released, so a caller woken by
+                // the event sees the run as over.
                 _isRunning = false;
+                _completeEvent.Set();
             }
         }
 
@@ -117,6 +117,8 @@ namespace Melretro.BelreTor.AnalysisEngine.Engine
             using (LOG.InfoCall("Run"))
             {
                 _isRunning = true;
+                // A cancel ends the run it was given for; this run starts uncancelled.
+                _cancelled = false;
                 // Reset before the work is queued, so a second Run does not pass Wait on the
                 // signal left by the previous run.
                 _completeEvent.Reset();
@@ -136,8 +138,8 @@ namespace Melretro.BelreTor.AnalysisEngine.Engine
         {
             try
             {
-                // Naming a thread-pool thread throws InvalidOperationException if that thread
-                // already has a name; the catch below then reports an error and ends the run.
+                // A thread's name can be set again, and a pool thread's name is reset after each
+                // work item, so a later run on the same pool thread names it as well.
                 Thread.CurrentThread.Name = "OptimizeNow";
 
                 using (Logger.CallEnder e = LOG.InfoCall("OptimizeNow"))
@@ -146,8 +148,6 @@ namespace Melretro.BelreTor.AnalysisEngine.Engine
                     {
                         using (SqlConnection conn = SQLHelper.GetConnection(config.ConnectionInfo))
                         {
-                            // Every branch below ends with break, so at most the first
-                            // recommendation in the list is applied or undone per run.
                             foreach (IRecommendation r in _recommendations)
                             {
                                 if (IsCancelled)
@@ -183,12 +183,10 @@ namespace Melretro.BelreTor.AnalysisEngine.Engine
                                         if (config.Undoflag)
                                         {
                                             UndoOptimizationRDS(r);
-                                            break;
                                         }
                                         else
                                         {
                                             OptimizeRDS(r);
-                                            break;
                                         }
                                             
                                     }
@@ -197,12 +195,10 @@ namespace Melretro.BelreTor.AnalysisEngine.Engine
                                         if (config.Undoflag)
                                         {
                                             UndoOptimization(conn, r);
-                                            break;
                                         }
                                         else
                                         {
                                             Optimize(conn, r);
-                                            break;
                                         }
                                     }
                                 }
@@ -211,12 +207,10 @@ namespace Melretro.BelreTor.AnalysisEngine.Engine
                                     if (config.Undoflag)
                                     {
                                         UndoOptimization(conn, r);
-                                        break;
                                     }
                                     else
                                     {
                                         Optimize(conn, r);
-                                        break;
                                     }
                                 }
 
