@@ -38,7 +38,7 @@ namespace Melretro.BelreTor.Tests
         {
             ProgressMonitor first = new ProgressMonitor(), second = new ProgressMonitor();
             MultiProgressMonitor all = new MultiProgressMonitor();
-            all.PropertyChanged += (s, e) => { };
+            // Nobody listens to the aggregate: it is only polled.
             all.AddProgressMonitor(first);
             all.AddProgressMonitor(second);
             first.BeginTask("first", 4);
@@ -47,6 +47,10 @@ namespace Melretro.BelreTor.Tests
             first.SetCancelled();
 
             Assert.True(first.IsCancelled);
+            Assert.Equal(50, all.PercentComplete);
+            // The worker reports once more: the cancelled monitor's share is not added again.
+            first.Worked(1);
+            Assert.Equal(100, first.PercentComplete);
             Assert.Equal(50, all.PercentComplete);
         }
     }

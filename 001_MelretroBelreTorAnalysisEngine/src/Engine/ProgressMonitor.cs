@@ -32,7 +32,8 @@ namespace Melretro.BelreTor.AnalysisEngine.Engine
 
         public void BeginWait(string description, int totalWork, TimeSpan waitFor)
         {
-            if (timer != null) timer.Dispose();
+            // A wait still running is ended first, so its units are credited now and its timer let go.
+            if (timer != null) EndWait();
             if (totalWork <= 0) return;
 
             // A wait started before BeginTask uses the wait's units as the whole task; an existing
@@ -47,10 +48,10 @@ namespace Melretro.BelreTor.AnalysisEngine.Engine
             waitTime = waitFor;
             waitWork = totalWork;
             waitWorked = 0;
-            // Integer division, so a wait of fewer ticks than units gives zero here and TimeTick
-            // would then divide by zero. Example: a 10 s wait (100,000,000 ticks) over 50 units is
+            // Integer division, at least one tick, so a wait of fewer ticks than units does not make
+            // TimeTick divide by zero. Example: a 10 s wait (100,000,000 ticks) over 50 units is
             // 2,000,000 ticks per unit.
-            waitTickPerUnit = waitFor.Ticks / totalWork;
+            waitTickPerUnit = Math.Max(1, waitFor.Ticks / totalWork);
 
             // The first tick fires at once, then every second, on a thread-pool thread, so Worked
             // and the change events run off the caller's thread.
@@ -59,42 +60,53 @@ namespace Melretro.BelreTor.AnalysisEngine.Engine
 
         private void TimeTick(object state)
         {
-            TimeSpan elapsed = DateTime.UtcNow - waitStartTime;
-            if (elapsed > waitTime)
-                EndWait();
+            // The tick runs on a pool thread: the lock keeps it and the caller's Worked, EndWait
+            // and Done from updating the counts at the same time.
+            lock (sync)
+            {
+                TimeSpan elapsed = DateTime.UtcNow - waitStartTime;
+                if (elapsed > waitTime)
+                    EndWait();
 
-            // Capped at waitWork so a late tick never reports more units than the wait was given.
-            long work = (elapsed.Ticks / waitTickPerUnit);
-            if (work > waitWork) work = waitWork;
+                // Capped at waitWork so a late tick never reports more units than the wait was given.
+                long work = (elapsed.Ticks / waitTickPerUnit);
+                if (work > waitWork) work = waitWork;
 
-            // Only the units not yet reported are passed to Worked, so each wait unit is counted
-            // once across ticks.
-            int w = (int)(work - waitWorked);
-            if (w > 0) this.Worked(w);
-            waitWorked += w;
+                // Only the units not yet reported are passed to Worked, so each wait unit is counted
+                // once across ticks.
+                int w = (int)(work - waitWorked);
+                if (w > 0) this.Worked(w);
+                waitWorked += w;
+            }
         }
 
         public void EndWait()
         {
-            if (timer != null)
+            lock (sync)
             {
-                timer.Dispose();
-                timer = null;
-            }
+                if (timer != null)
+                {
+                    timer.Dispose();
+                    timer = null;
+                }
 
-            // Whatever the timer has not reported yet is credited now, so an early end still adds
-            // the full wait.
-            int rest = waitWork - waitWorked;
-            if (rest > 0) Worked(rest);
-            waitWorked = waitWork = 0;
+                // Whatever the timer has not reported yet is credited now, so an early end still adds
+                // the full wait.
+                int rest = waitWork - waitWorked;
+                if (rest > 0) Worked(rest);
+                waitWorked = waitWork = 0;
+            }
         }
 
         public void Done()
         {
-            if (timer != null) EndWait();
+            lock (sync)
+            {
+                if (timer != null) EndWait();
 
-            totalWorked = totalWork;
-            UpdatePercentComplete();
+                totalWorked = totalWork;
+                UpdatePercentComplete();
+            }
         }
 
         public string Description
@@ -123,17 +135,22 @@ namespace Melretro.BelreTor.AnalysisEngine.Engine
                 cancelled = true;
                 totalWorked = totalWork;
                 // Reports the move from the current percent to 100 so the aggregate adds the
-                // remaining share; percent itself is left as it was.
-                FirePropertyChanged(PROP_CANCELLED, this.PercentComplete, 100);
+                // remaining share; percent moves with it, so a later Worked reports no change.
+                int old = percent;
+                percent = 100;
+                FirePropertyChanged(PROP_CANCELLED, old, 100);
             }
         }
 
         public void Worked(int workCompleted)
         {
-            totalWorked += workCompleted;
-            if (totalWorked > totalWork) totalWorked = totalWork;
+            lock (sync)
+            {
+                totalWorked += workCompleted;
+                if (totalWorked > totalWork) totalWorked = totalWork;
 
-            UpdatePercentComplete();
+                UpdatePercentComplete();
+            }
         }
 
         public int PercentComplete
@@ -170,6 +187,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Engine
         private TimeSpan waitTime;
         private int waitWork = 0, waitWorked = 0;
         private long waitTickPerUnit = 0;
+        private readonly object sync = new object();
     }
 
     public class MultiProgressMonitor
@@ -198,30 +216,28 @@ namespace Melretro.BelreTor.AnalysisEngine.Engine
         /// </summary>
         void progressMonitor_PropertyChanged(object sender, ProgressChangedEventArgs e)
         {
-            if (PropertyChanged != null)
+            // The total is kept whether or not anyone listens, so a caller may only poll PercentComplete.
+            switch (e.PropertyName)
             {
-                switch (e.PropertyName)
-                {
-                    case ProgressMonitor.PROP_PERCENTCOMPLETE:
-                    case ProgressMonitor.PROP_CANCELLED:
-                        int delta, oldComp;
-                        
-                        oldComp = Convert.ToInt32(e.OldValue);
-                        delta = Convert.ToInt32(e.NewValue) - oldComp;
-                        lock (sync)
-                        {
-                            totalComplete += delta;
+                case ProgressMonitor.PROP_PERCENTCOMPLETE:
+                case ProgressMonitor.PROP_CANCELLED:
+                    int delta, oldComp;
+                    
+                    oldComp = Convert.ToInt32(e.OldValue);
+                    delta = Convert.ToInt32(e.NewValue) - oldComp;
+                    lock (sync)
+                    {
+                        totalComplete += delta;
 
-                            // Runs inside the lock, so the total and the stored percent change
-                            // together and the event is raised while holding it.
-                            this.UpdatePercentComplete(e.Source);
-                        }
-                        break;
+                        // Runs inside the lock, so the total and the stored percent change
+                        // together and the event is raised while holding it.
+                        this.UpdatePercentComplete(e.Source);
+                    }
+                    break;
 
-                    // Descriptions are passed on unchanged, so the event's source stays the child
-                    // monitor.
-                    case ProgressMonitor.PROP_DESCRIPTION: FirePropertyChanged(e); break;
-                }
+                // Descriptions are passed on unchanged, so the event's source stays the child
+                // monitor.
+                case ProgressMonitor.PROP_DESCRIPTION: FirePropertyChanged(e); break;
             }
         }
 
