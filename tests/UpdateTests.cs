@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -48,6 +49,7 @@ namespace Melretro.BelreTor.Tests
             new Random(5).NextBytes(_package);
             _files["/metadata.xml"] = Encoding.UTF8.GetBytes(string.Format(MetadataXml, _baseUrl));
             _files["/files/package.msi"] = _package;
+            _files["/files/other.msi"] = _package;
             _server.Prefixes.Add(_baseUrl);
             _server.Start();
             new Thread(Serve) { IsBackground = true }.Start();
@@ -71,7 +73,11 @@ namespace Melretro.BelreTor.Tests
                     HttpListenerContext context = _server.GetContext();
                     if (_files.TryGetValue(context.Request.Url.AbsolutePath, out byte[] body))
                     {
-                        context.Response.ContentLength64 = body.Length;
+                        // The other product's package is sent chunked, without a length.
+                        if (context.Request.Url.AbsolutePath == "/files/other.msi")
+                            context.Response.SendChunked = true;
+                        else
+                            context.Response.ContentLength64 = body.Length;
                         context.Response.OutputStream.Write(body, 0, body.Length);
                     }
                     else
@@ -112,6 +118,27 @@ namespace Melretro.BelreTor.Tests
             }
         }
 
+        private ProductUpdater Download(string metadataPath, string productName, List<InstallProgressEventArgs> events)
+        {
+            ProductUpdater updater = new ProductUpdater();
+            updater.InstallProgressChanged += (s, e) => events.Add(e);
+            updater.Downloader.MetadataUrl = _baseUrl + metadataPath;
+            updater.Downloader.ProductName = productName;
+            updater.Downloader.Download();
+            return updater;
+        }
+
+        [Fact]
+        public void APackageSentChunkedDownloadsWhole()
+        {
+            List<InstallProgressEventArgs> events = new List<InstallProgressEventArgs>();
+            ProductUpdater updater = Download("metadata.xml", "Other product", events);
+
+            Assert.Equal(InstallPhase.DownloadComplete, updater.Downloader.Phase);
+            Assert.Equal(_package, File.ReadAllBytes(updater.Downloader.LocalMsiFilename));
+            Assert.All(events, e => Assert.InRange(e.PercentComplete, 0, 100));
+        }
+
         [Fact]
         public void MetadataKeysCarryTheProductIdAndNumberRepeatedElements()
         {
@@ -133,16 +160,11 @@ namespace Melretro.BelreTor.Tests
         [Fact]
         public void MetadataUrlAnswering404EndsInErrorWithTheExceptionKept()
         {
-            ProductUpdater updater = new ProductUpdater();
-            List<InstallPhase> phases = new List<InstallPhase>();
-            updater.InstallProgressChanged += (s, e) => phases.Add(e.Phase);
-            updater.Downloader.MetadataUrl = _baseUrl + "missing.xml";
-            updater.Downloader.ProductName = "SQL doctor";
-
-            updater.Downloader.Download();
+            List<InstallProgressEventArgs> events = new List<InstallProgressEventArgs>();
+            ProductUpdater updater = Download("missing.xml", "SQL doctor", events);
 
             Assert.Equal(InstallPhase.Error, updater.Downloader.Phase);
-            Assert.Equal(new[] { InstallPhase.Downloading, InstallPhase.Error }, phases);
+            Assert.Equal(new[] { InstallPhase.Downloading, InstallPhase.Error }, events.Select(e => e.Phase));
             WebException cause = Assert.IsType<WebException>(Assert.IsType<ApplicationException>(updater.Downloader.InstallException).InnerException);
             Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)cause.Response).StatusCode);
             Assert.Throws<InvalidOperationException>(() => updater.Install(IntPtr.Zero));

@@ -215,7 +215,7 @@ namespace Melretro.BelreTor.Common.Update
                 HttpWebRequest request = WebBrowserHelper.MakeWebRequest(sourceFile, _credentialDialog);
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 fileSize = response.ContentLength;
-                bufferSize = fileSize < 1024 * 1024 ? fileSize : 1024 * 1024;
+                bufferSize = fileSize >= 0 && fileSize < 1024 * 1024 ? fileSize : 1024 * 1024;
                 totalBytesRead = 0;
                 LOG.InfoFormat("Downloading {0} bytes", fileSize);
                 using (Stream responseStream = response.GetResponseStream())
@@ -228,7 +228,7 @@ namespace Melretro.BelreTor.Common.Update
                         {
                             totalBytesRead += bytesRead;
                             downloadStream.Write(buffer, 0, bytesRead);
-                            double percentComplete = ((double)totalBytesRead) / ((double)fileSize) * 100;
+                            double percentComplete = fileSize > 0 ? ((double)totalBytesRead) / ((double)fileSize) * 100 : 0;
                             NotifyInstallProgressChanged(Phase, percentComplete);
                         }
                         downloadStream.Close();
@@ -272,6 +272,7 @@ namespace Melretro.BelreTor.Common.Update
                 if (status != HttpStatusCode.OK)
                 {
                     LOG.DebugFormat("Received HTTP status code of {0} when getting {1}.", status, MetadataUrl);
+                    webResponse.Close();
                     metadata = string.Empty;
                 }
                 else

@@ -28,7 +28,7 @@ namespace Melretro.BelreTor.Common.Update
             get
             {
                 string tkey = string.Format("{0}.{1}", key, x);
-                return metadata[tkey];
+                return this[tkey];
             }
         }
 
@@ -115,7 +115,7 @@ namespace Melretro.BelreTor.Common.Update
                 SetMetadataProperty(key, value);
             }
 
-            foreach (XmlElement childNode in element.ChildNodes)
+            foreach (XmlElement childNode in element.SelectNodes("*"))
             {
                 ProcessMetadataElement(childNode, id);
             }

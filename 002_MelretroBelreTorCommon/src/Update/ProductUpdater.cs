@@ -290,6 +290,8 @@ namespace Melretro.BelreTor.Common.Update
             LOG.DebugFormat("installProgress={0} installProgressMax={1} progress={2}", installProgress, installProgressMax, progress);
             if (progress > 100)
                 progress = 100;
+            else if (double.IsNaN(progress))
+                progress = 0;
             NotifyInstallProgressChanged(InstallPhase.Installing, progress, installAction);            
         }
         
