@@ -1,3 +1,5 @@
+using Melretro.BelreTor.AnalysisEngine.Snapshot.WMI;
+using Melretro.BelreTor.Common.RealTime.GridData;
 using SqlServerStandIn;
 using Xunit;
 
@@ -42,6 +44,23 @@ namespace Melretro.BelreTor.Tests
                 Assert.Equal("Ethernet 1: received 125000 B/s, sent 25000 B/s, total 150000 B/s, bandwidth 1000000000 bit/s\n" +
                     "Ethernet 2: received 1000 B/s, sent 500 B/s, total 1500 B/s, bandwidth 100000000 bit/s\n", run.Out);
             }
+        }
+
+        [Fact]
+        public void EachLaterSampleRatesFromTheOneBefore()
+        {
+            RealTimeNetworkInterface row = new RealTimeNetworkInterface();
+            foreach (int second in new[] { 0, 1, 2 })
+            {
+                WMIObjectProperties props = new WMIObjectProperties();
+                props.AddProp("Timestamp_Sys100NS", (second * 10000000L).ToString());
+                props.AddProp("Frequency_Sys100NS", "10000000");
+                props.AddProp("BytesReceivedPersec", (second * second * 1000).ToString());
+                row.SetProps(props);
+            }
+
+            // 1000 bytes at the second sample, 4000 a second later at the third.
+            Assert.Equal(3000UL, row.BytesReceivedPersec);
         }
 
         [Fact]

@@ -12,12 +12,11 @@ namespace Melretro.BelreTor.Common.WMI
         }
 
         /// <summary>
-        /// True only on the first two updates, since subclasses read it before the base increments
-        /// the count; after that the earlier sample stays fixed.
+        /// True once there is a sample, so each update moves the current sample to the earlier one.
         /// </summary>
         protected bool SaveCurrentValue
         {
-            get{return _updateCount <= 1;}
+            get{return _updateCount >= 1;}
         }
 
         /// <summary>
