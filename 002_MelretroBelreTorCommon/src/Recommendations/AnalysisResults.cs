@@ -311,7 +311,7 @@ namespace Melretro.BelreTor.Common.Recommendations
                 _serverState = ServerState.NotApplicable;
               }
               else if (// worst case, developer error, High Impact Recommendation added with No assessment check
-                       CategoryInfo != null && CategoryInfo.Count > 0 && CategoryInfo[0].HighestEstimatedImpact == (int)ImpactFactor.High)
+                       CategoryInfo != null && CategoryInfo.Any(c => c.HighestEstimatedImpact == (int)ImpactFactor.High))
               {
                 _serverState = ServerState.Fair; // make obvious
                 Log.Info("Highest Score is 0, but highest estimated impact is High, so assessing Fair state.");
