@@ -80,10 +80,8 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
             LogInfo(_bios.ToString());
             DataRow row = _snapshot.WMIBios.NewRow();
             _snapshot.WMIBios.Rows.Add(row);
-            // Row 0 is written, which assumes the table was empty. Because the snapshot is reused,
-            // a second call would add a row but overwrite the first one.
-            _snapshot.WMIBios.Rows[0]["Version"] = _bios.Version;
-            _snapshot.WMIBios.Rows[0]["SerialNumber"] = _bios.SerialNumber;
+            row["Version"] = _bios.Version;
+            row["SerialNumber"] = _bios.SerialNumber;
             Snapshots.Add(_snapshot);
             base.AddSnapshot(wmiObjects);
             return;

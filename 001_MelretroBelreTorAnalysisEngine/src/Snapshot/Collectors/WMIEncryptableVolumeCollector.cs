@@ -52,7 +52,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
         {
             WMIEncryptableVolume volume = null;
             WMIEncryptableVolumeSnapshots sList = null;
-            int i = 0;
+            int i = _snapshot.WmiEncryptableVolume.Rows.Count;
             foreach (WMIObjectProperties wop in wmiObjects)
             {
                 volume = new WMIEncryptableVolume(wop);

@@ -55,7 +55,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
         protected override void AddSnapshot(List<WMIObjectProperties> wmiObjects)
         {
             WMIPageFileSnapshots list = null;
-            int i = 0;
+            int i = _snapshot.WmiPageFile.Rows.Count;
             foreach (WMIObjectProperties wop in wmiObjects)
             {
                 WMIPageFile wmiPageFile = new WMIPageFile(wop);

@@ -37,7 +37,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
             WMIService s = null;
             WMIServiceSnapshots services = null;
             string name = string.Empty;
-            int i=0;// used for extracting WMIService through snapshot table(WMIServiceSnapshot).
+            int i = _snapshot.WmiService.Rows.Count;// used for extracting WMIService through snapshot table(WMIServiceSnapshot).
 
             foreach (WMIObjectProperties wop in wmiObjects)
             {

@@ -61,7 +61,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
             // and the snapshot is still added and the base still called.
             try
             {
-                int i=0;
+                int i = _snapshot.WmiVolume.Rows.Count;
                 WMIVolume vol;
                 string key;
 

@@ -47,7 +47,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
         protected override void AddSnapshot(List<WMIObjectProperties> wmiObjects)
         {
             WMIPerfDiskPhysicalDiskSnapshots t = null;
-            int index = 0;
+            int index = _snapshot.WmiPerfDiskPhysicalDisk.Rows.Count;
             foreach (WMIObjectProperties prop in wmiObjects)
             {
                 WMIPerfDiskPhysicalDisk d = new WMIPerfDiskPhysicalDisk(prop);

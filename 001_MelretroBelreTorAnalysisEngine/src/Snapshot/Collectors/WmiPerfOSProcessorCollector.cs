@@ -32,7 +32,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
         {
             WMIPerfOSProcessor c = null;
             WMIPerfOSProcessorSnapshots s = null;
-            int index = 0;
+            int index = _snapshot.WmiPerfOSProcessor.Rows.Count;
             foreach (WMIObjectProperties prop in wmiObjects)
             {
                 c = new WMIPerfOSProcessor(prop);

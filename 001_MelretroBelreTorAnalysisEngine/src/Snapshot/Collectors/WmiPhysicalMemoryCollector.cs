@@ -51,7 +51,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
             // Each non-empty collection replaces the module list, so TotalCapacity reflects only
             // the latest reading.
             _mem.Clear();
-            int i = 0;
+            int i = _snapshot.WmiPhysicalMemory.Rows.Count;
             foreach (WMIObjectProperties prop in wmiObjects)
             {
                 _mem.Add(new WMIPhysicalMemory(prop));

@@ -39,7 +39,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
             // holding the list returned by Processes keeps the previous contents.
             _p = new List<WMIProcess>(wmiObjects.Count);
             WMIProcess p;
-            int index = 0;
+            int index = _snapshot.WmiProcess.Rows.Count;
             foreach (WMIObjectProperties prop in wmiObjects)
             {
                 p = new WMIProcess(prop);
