@@ -80,6 +80,8 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
             try
             {
                 DatabaseInfoSnapshot database = null;
+                // Each collection replaces the databases of the one before.
+                _databases.Clear();
 
                 // Rows must come grouped by database_id; a new snapshot starts whenever the id
                 // changes from the row before.

@@ -24,9 +24,6 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
         public LongRunningJobsCollector(ServerVersion ver, int interval, int max) :
             base(BatchFinder.GetBatch("LongRunningJobs", ver), interval, max)
         {
-            // Created once per collector. Every AddSnapshot call sets this same object's table and
-            // adds it to Snapshots again, so repeated calls add repeated references to one
-            // snapshot.
             _snapshot = new LongRunningJobSnapshot(this.ServerName);
         }
 
@@ -35,6 +32,8 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
 
         protected override void AddSnapshot(DataTable dt)
         {
+            // A new snapshot for each table, so an earlier sample keeps its own rows.
+            _snapshot = new LongRunningJobSnapshot(this.ServerName);
             _snapshot.LongRunningJob = dt;
             // Cleared first so that LongRunningJobCount counts only the rows of the latest table.
             _jobs.Clear();

@@ -142,10 +142,14 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
         {
             try
             {
-                // A new snapshot on each call. The collector's own lists and dictionaries are
-                // never cleared, so a second call appends to them, and the dictionaries throw on
-                // the first database name already present.
+                // A new snapshot on each call, and the collector's own lists and dictionaries
+                // start again, so they hold only this call's rows.
                 snapshot = new ServerConfigurationSnapshot(ConnectionInfo);
+                vulnerableLogins.Clear();
+                deprecatedAgentTokenJobs.Clear();
+                compatibility.Clear();
+                resourcePoolNameList.Clear();
+                availabilityGroups.Clear();
                 // Rows.Add with an object array fills columns by position. The order of these
                 // columns must match the order of the values below.
                 snapshot.ServerConfiguration.Columns.Add("name", typeof(string));

@@ -46,7 +46,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
             get
             {
                 // The parsed version is cached after the first call, including the fallback of 0,
-                // so a later snapshot does not change it once it has been read.
+                // until the next snapshot is stored.
                 if (null != _windowsVersionNum && _windowsVersionNum.HasValue)
                     return _windowsVersionNum.Value;
 
@@ -363,10 +363,11 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
 
         /// <summary>
         /// Each call replaces both the snapshot and the parsed properties, so the getters always
-        /// reflect the most recent result. The cached Windows version number is not reset.
+        /// reflect the most recent result; the cached Windows version number is read again from it.
         /// </summary>
         protected override void AddSnapshot(DataTable dt)
         {
+            _windowsVersionNum = null;
             _snapshot = new ConfigurationSnapshot(ConnectionInfo);
             _snapshot.ServerProperties = dt;
 

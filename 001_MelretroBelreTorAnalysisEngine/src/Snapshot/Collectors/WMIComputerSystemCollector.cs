@@ -57,9 +57,10 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
 
         protected override void AddSnapshot(DataTable dt)
         {
-            // The properties reflect only the latest collection. The single snapshot object has
-            // its table replaced and is added to Snapshots on each call.
+            // The properties reflect only the latest collection; each collection gets a snapshot
+            // of its own table.
             _cs = new WMIComputerSystem(dt);
+            _snapshot = new WmiComputerSystemSnapshot(ServerName);
             _snapshot.WmiComputerSystem = dt;
             Snapshots.Add(_snapshot);
             base.AddSnapshot(dt);

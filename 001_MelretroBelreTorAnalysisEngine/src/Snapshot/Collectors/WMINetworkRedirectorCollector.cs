@@ -36,6 +36,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
         {
             // Every collection is kept; NetworkErrorsPerSec is read from this accumulated list.
             _snapshots.Add(new WMINetworkRedirector(dt));
+            _snapshot = new WmiNetworkRedirectorSnapshot(ServerName);
             _snapshot.WmiNetworkRedirector = dt;
             Snapshots.Add(_snapshot);
             base.AddSnapshot(dt);

@@ -47,8 +47,8 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
 
         protected override void AddSnapshot(DataTable dt)
         {
-            // The same console-log snapshot object is reused, and it holds the latest table. It is
-            // added to Snapshots again on every call.
+            // A new console-log snapshot for each table, so an earlier sample keeps its own.
+            _snapshot = new WmiTCPSnapshot(ServerName);
             _snapshot.WmiTCP = dt;
             _snapshots.Add(new WMITCP(dt));
             Snapshots.Add(_snapshot);
@@ -73,6 +73,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
         /// </summary>
         protected override void AddSnapshot(DataTable dt)
         {
+            _snapshot = new WmiTCPv4Snapshot(ServerName);
             _snapshot.WmiTCP = dt;
             Snapshots.Add(_snapshot);
         }
@@ -94,6 +95,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
         /// </summary>
         protected override void AddSnapshot(DataTable dt)
         {
+            _snapshot = new WmiTCPv6Snapshot(ServerName);
             _snapshot.WmiTCP = dt;
             Snapshots.Add(_snapshot);
         }

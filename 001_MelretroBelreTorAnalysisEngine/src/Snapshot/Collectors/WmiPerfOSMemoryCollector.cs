@@ -35,9 +35,9 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
 
         protected override void AddSnapshot(DataTable dt)
         {
-            // Every call adds one reading to the running average, while the stored table is
-            // replaced by the latest one and not appended.
+            // Every call adds one reading to the running average and a snapshot of its own table.
             _snapshots.Add(new WMIPerfOSMemory(dt));
+            _snapshot = new WmiPerfOSMemorySnapshot(base.ServerName);
             _snapshot.WmiPerfOSMemory = dt;
             Snapshots.Add(_snapshot);
             base.AddSnapshot(dt);

@@ -41,9 +41,9 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
 
         protected override void AddSnapshot(DataTable dt)
         {
-            // One reading per call feeds the averages, and the stored table is replaced by the
-            // latest one.
+            // One reading per call feeds the averages and gets a snapshot of its own table.
             _snapshots.Add (new WMIPerfOSSystem (dt));
+            _snapshot = new WmiPerfOSSystemSnapshot(base.ServerName);
             _snapshot.WmiPerfOSSystem = dt;
             Snapshots.Add (_snapshot);
             base.AddSnapshot(dt);
