@@ -1,16 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using Melretro.BelreTor.AnalysisEngine;
 using Melretro.BelreTor.AnalysisEngine.Snapshot;
 using Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors;
+using Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors.CloudCollectors;
 using Melretro.BelreTor.AnalysisEngine.Snapshot.SQL;
 using Melretro.BelreTor.Common;
 using Melretro.BelreTor.Common.Configuration;
 using Melretro.BelreTor.Common.Recommendations;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Helpers;
+using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.Snapshots;
 using Melretro.PrescriptiveAnalytics.PrescriptiveAnalyzer.Common.State;
 using SqlServerStandIn;
 using Xunit;
@@ -151,14 +154,16 @@ namespace Melretro.BelreTor.Tests
                     ServerVersion ver = info.GetProductVersion(conn);
                     var cpu = new WMIPerfOSProcessorCollector(ver, 0, 0) { ConnectionInfo = info };
                     var blocking = new BlockingProcessCollector(ver, 0, 0) { ConnectionInfo = info };
+                    var jobs = new LongRunningJobsCollector(ver, 0, 0) { ConnectionInfo = info };
+                    var config = new ServerConfigurationCollector(ver, 0, 0) { ConnectionInfo = info };
+                    var files = new DatabaseInfoSnapshotCollector(ver, 0, 0) { ConnectionInfo = info };
+                    var collectors = new SqlCollector[] { cpu, blocking, jobs, config, files };
 
-                    cpu.Run(state);
-                    blocking.Run(state);
+                    foreach (var c in collectors) c.Run(state);
                     // One sample gives no processor time yet.
                     Assert.Equal(0, cpu.GetAvgCpu(0));
 
-                    cpu.Run(state);
-                    blocking.Run(state);
+                    foreach (var c in collectors) c.Run(state);
                     // Processors 0 and 2 (mask 101) are 80% and 40% busy; all four average 42.5%.
                     Assert.Equal(60, cpu.GetAvgCpu(0x5));
                     Assert.Equal(2, cpu.GetProcessorCount(0x5));
@@ -167,7 +172,17 @@ namespace Melretro.BelreTor.Tests
                     Assert.Equal(80, cpu.GetAvgCpuHigh());
                     // A blocker seen again keeps its longest wait: 61 rose to 9000 ms, 62 stays at 7000 ms.
                     Assert.Equal(new long[] { 9000, 7000 }, blocking.BlockingProcesses.Select(b => b.BlockedWait).OrderByDescending(w => w));
-                    Assert.False(cpu.HasException || blocking.HasException);
+                    // The snapshot table keeps both samples, each of its five rows filled.
+                    Assert.Equal(new[] { "_Total", "0", "1", "2", "3", "_Total", "0", "1", "2", "3" },
+                        ((WmiPerfOSProcessorSnapshot)cpu.Snapshots[0]).WmiPerfOSProcessor.Rows.Cast<DataRow>().Select(r => r["Name"].ToString()));
+                    // Each sample of the jobs keeps its own table: two jobs, then one.
+                    Assert.Equal(new[] { 2, 1 }, jobs.Snapshots.Select(j => ((LongRunningJobSnapshot)j).LongRunningJob.Rows.Count));
+                    // A second reading of the same logins, compatibility levels and database files replaces the first.
+                    Assert.Equal(new[] { "app" }, config.VulnerableLogins.Select(l => l.First));
+                    Assert.Single(files.Find(d => true));
+                    Assert.DoesNotContain(collectors, c => c.HasException);
+                    Assert.Equal(new[] { "RDSInstanceDiskLatencyCollector", "RDSInstanceStorageFreeCollector" },
+                        new BaseCollector[] { new RDSInstanceDiskLatencyCollector(ver, 0, 0), new RDSInstanceStorageFreeCollector(ver, 0, 0) }.Select(c => c.ClassName));
                 }
             }
         }

@@ -92,10 +92,8 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot
                 // Step numbering carries on from the analyzer loop, e.g. with 11 analyzers the
                 // encrypted connections step is shown as step 12.
                 int counter = _analyzers.Count;
-                // The step total is counted as analyzers + 5 here but as analyzers + 4 in Analyze,
-                // so the "step N of M" text shows a larger M than the loop did; keep the two in
-                // mind when changing either count.
-                int totalSteps = counter + 5;
+                // The same total as in Analyze: the analyzers and these four steps.
+                int totalSteps = counter + 4;
 
                 progress.SetStepName(string.Format("Analyzing snapshot data - step {0} of {1}", ++counter, totalSteps));
                 sc.Options.UpdateState(AnalysisStateType.Running, "Analyze encrypted connections", counter, totalSteps);

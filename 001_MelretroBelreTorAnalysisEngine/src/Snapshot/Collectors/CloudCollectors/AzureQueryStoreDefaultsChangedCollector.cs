@@ -17,7 +17,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors.CloudCollectors
 
         public override String GetNonObfuscatedClassName()
         {
-            return "ServerConfigurationCollector";
+            return "AzureQueryStoreDefaultsChangedCollector";
         }
 
         protected override void CommandComplete(SqlDataReader dr, long elapsed)

@@ -83,7 +83,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors.CloudCollectors
         /// <returns>Non-obfuscated class name</returns>
         public override string GetNonObfuscatedClassName()
         {
-            return "RDSCPUUtilizationCollector";
+            return "RDSInstanceDiskLatencyCollector";
         }
         #endregion
     }

@@ -93,7 +93,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors.CloudCollectors
         /// <returns>Non-obfuscated class name</returns>
         public override string GetNonObfuscatedClassName()
         {
-            return "RDSDBInstanceCollector";
+            return "RDSInstanceStorageFreeCollector";
         }
         #endregion
     }     

@@ -97,12 +97,11 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors.WaitingObjects
         }
 
         /// <summary>
-        /// Count is added wholesale and then increased again by each inner Add, so resources that
-        /// are merged in are counted twice.
+        /// Count grows by the source's Count, not by the one that each inner Add counts.
         /// </summary>
         public void Add(WaitingDatabase wd)
         {
-            Count += wd.Count;
+            int count = Count + wd.Count;
             if (null != wd._resources)
             {
                 foreach (PagesToResource ptr in wd._resources.Values)
@@ -111,6 +110,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors.WaitingObjects
                         Add(wr);
                 }
             }
+            Count = count;
         }
 
         /// <summary>
