@@ -129,8 +129,7 @@ namespace Melretro.BelreTor.Common.Recommendations
     {
       if (l == null) { return l; }
       if (l.Count <= 0) { return l; }
-      List<Exception> nl = null;
-      nl = new List<Exception>(l.Count);
+      List<Exception> nl = new List<Exception>(l.Count);
       foreach(Exception e in l)
       {
         nl.Add(GetSerializableException(e));
@@ -563,13 +562,13 @@ namespace Melretro.BelreTor.Common.Recommendations
     {
       using (Log.InfoCall(string.Format("GetMostRecentResultsFilename({0})",instanceName)))
       {      
-        string songs = GetMostRecentResultsPath(instanceName);
-        if (string.IsNullOrEmpty(songs)) {return string.Empty; }
-        if(!Path.IsPathRooted(songs))
+        string path = GetMostRecentResultsPath(instanceName);
+        if (string.IsNullOrEmpty(path)) {return string.Empty; }
+        if(!Path.IsPathRooted(path))
         {
-          songs = Path.Combine(CommonSettings.Default.GetAnalysisResultsFolder(), songs); 
+          path = Path.Combine(CommonSettings.Default.GetAnalysisResultsFolder(), path); 
         }
-        return songs; 
+        return path; 
       }
     }
 
