@@ -205,7 +205,6 @@ namespace Melretro.BelreTor.Common.Update
                 if (!string.IsNullOrEmpty(sourceFile))
                     sourceFile = metadata.BaseURL + sourceFile;
 
-                string remoteFileName = sourceFile.Substring(sourceFile.LastIndexOf('/') + 1);
                 string localFolder = Melretro.BelreTor.Common.CommonSettings.Default.GetAnalysisResultsFolder();
                 if (!Directory.Exists(localFolder))
                     Directory.CreateDirectory(localFolder);
@@ -228,7 +227,7 @@ namespace Melretro.BelreTor.Common.Update
                         {
                             totalBytesRead += bytesRead;
                             downloadStream.Write(buffer, 0, bytesRead);
-                            double percentComplete = fileSize > 0 ? ((double)totalBytesRead) / ((double)fileSize) * 100 : 0;
+                            double percentComplete = fileSize > 0 ? ((double)totalBytesRead) / fileSize * 100 : 0;
                             NotifyInstallProgressChanged(Phase, percentComplete);
                         }
                         downloadStream.Close();
@@ -264,10 +263,8 @@ namespace Melretro.BelreTor.Common.Update
             string metadata = string.Empty;
             using (LOG.InfoCall("GetMetadataFromServer"))
             {
-                string metadataUrl = MetadataUrl;
-                HttpWebRequest request = WebBrowserHelper.MakeWebRequest(metadataUrl, _credentialDialog);
-                HttpWebResponse webResponse = null;
-                webResponse = (HttpWebResponse)request.GetResponse();
+                HttpWebRequest request = WebBrowserHelper.MakeWebRequest(MetadataUrl, _credentialDialog);
+                HttpWebResponse webResponse = (HttpWebResponse)request.GetResponse();
                 HttpStatusCode status = webResponse.StatusCode;
                 if (status != HttpStatusCode.OK)
                 {

@@ -173,7 +173,6 @@ namespace Melretro.BelreTor.Common.Update
                 LOG.ErrorFormat("Failed to install SQL doctor using installer {0}.  Reason: {1}", msiPath, ex.Message);
                 downloader.InstallException = ex;
                 downloader.Phase = InstallPhase.Error;
-                downloader.Phase = InstallPhase.Error;
                 NotifyInstallProgressChanged(InstallPhase.Error, 100.0, string.Empty);
             }
             lock (installingObjectLock)
@@ -286,7 +285,7 @@ namespace Melretro.BelreTor.Common.Update
         
         private void UpdateInstallProgress()
         {
-            double progress = ((double)installProgress / (double)installProgressMax) * 100d;
+            double progress = ((double)installProgress / installProgressMax) * 100d;
             LOG.DebugFormat("installProgress={0} installProgressMax={1} progress={2}", installProgress, installProgressMax, progress);
             if (progress > 100)
                 progress = 100;
