@@ -81,15 +81,15 @@ namespace Melretro.BelreTor.Common.WMI
         {
             // Converting to Double before subtracting lets a smaller new sample give a negative
             // delta instead of unsigned wraparound.
-            Double _old = this._old;
-            Double _old_time = rtgd.Timestamp_Sys100NS.Previous;
+            Double oldValue = _old;
+            Double oldTime = rtgd.Timestamp_Sys100NS.Previous;
 
-            Double _new = this._new;
-            Double _new_time = rtgd.Timestamp_Sys100NS.Current;
+            Double newValue = _new;
+            Double newTime = rtgd.Timestamp_Sys100NS.Current;
 
             // Percent of elapsed time: a counter rising 500000 over a 1000000-tick interval gives
             // 50.
-            return (UInt64)Math.Round(((_new - _old) / (_new_time - _old_time)) * 100);
+            return (UInt64)Math.Round(((newValue - oldValue) / (newTime - oldTime)) * 100);
         }
     }
 
@@ -113,14 +113,14 @@ namespace Melretro.BelreTor.Common.WMI
 
         public UInt64 GetValue(Melretro.BelreTor.Common.RealTime.GridData.RealTimeGridData rtgd)
         {
-            Double _old = this._old;
-            Double _old_time = rtgd.Timestamp_Sys100NS.Previous;
+            Double oldValue = _old;
+            Double oldTime = rtgd.Timestamp_Sys100NS.Previous;
 
-            Double _new = this._new;
-            Double _new_time = rtgd.Timestamp_Sys100NS.Current;
+            Double newValue = _new;
+            Double newTime = rtgd.Timestamp_Sys100NS.Current;
 
             // Complement of the timer percentage: a counter that is 20% busy gives 80.
-            return (UInt64)Math.Round(((1- ((_new - _old) / (_new_time - _old_time)))) * 100);
+            return (UInt64)Math.Round(((1- ((newValue - oldValue) / (newTime - oldTime)))) * 100);
         }
     }
 
@@ -143,13 +143,13 @@ namespace Melretro.BelreTor.Common.WMI
 
         public UInt64 GetValue(Melretro.BelreTor.Common.RealTime.GridData.RealTimeGridData rtgd)
         {
-            Double _old = this._old;
-            Double _old_time = rtgd.Timestamp_Sys100NS.Previous;
+            Double oldValue = _old;
+            Double oldTime = rtgd.Timestamp_Sys100NS.Previous;
 
-            Double _new = this._new;
-            Double _new_time = rtgd.Timestamp_Sys100NS.Current;
+            Double newValue = _new;
+            Double newTime = rtgd.Timestamp_Sys100NS.Current;
 
-            double frequency = (Double)rtgd.GetFrequency_Sys100NS();
+            double frequency = rtgd.GetFrequency_Sys100NS();
             // A zero frequency falls back to 100, so dividing the interval by it never divides by
             // zero.
             if (0 == frequency)
@@ -159,7 +159,7 @@ namespace Melretro.BelreTor.Common.WMI
 
             // Per-second rate: 300 counts over 30000000 ticks at frequency 10000000, which is 3
             // seconds, gives 100.
-            return (UInt64)Math.Round(((_new - _old) / ((_new_time - _old_time) / frequency)));
+            return (UInt64)Math.Round(((newValue - oldValue) / ((newTime - oldTime) / frequency)));
         }
     }
 }
