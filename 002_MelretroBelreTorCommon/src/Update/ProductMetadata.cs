@@ -10,7 +10,7 @@ namespace Melretro.BelreTor.Common.Update
 {
     public class ProductMetadata
     {
-        private Dictionary<string, int> pmeSiblingCount;
+        private Dictionary<string, int> siblingCount;
         private Dictionary<string, string> metadata;
 
         public string this[string key]
@@ -23,12 +23,12 @@ namespace Melretro.BelreTor.Common.Update
             }
         }
 
-        public string this[string key, string x]
+        public string this[string key, string productId]
         {
             get
             {
-                string tkey = string.Format("{0}.{1}", key, x);
-                return this[tkey];
+                string productKey = string.Format("{0}.{1}", key, productId);
+                return this[productKey];
             }
         }
 
@@ -48,9 +48,9 @@ namespace Melretro.BelreTor.Common.Update
 
         public void ProcessMetadata(string xml)
         {
-            if (pmeSiblingCount == null)
-                pmeSiblingCount = new Dictionary<string, int>();
-            pmeSiblingCount.Clear();
+            if (siblingCount == null)
+                siblingCount = new Dictionary<string, int>();
+            siblingCount.Clear();
             XmlDocument document = new XmlDocument();
             document.LoadXml(xml);
             XmlNodeList sqlToolBox = document.GetElementsByTagName("sqltoolbox");
@@ -61,8 +61,8 @@ namespace Melretro.BelreTor.Common.Update
             {
                 foreach (XmlElement e in appData)
                 {
-                    int num = int.Parse(e.GetAttribute("productid"));
-                    ProcessMetadataElement(e, num);
+                    int productId = int.Parse(e.GetAttribute("productid"));
+                    ProcessMetadataElement(e, productId);
 
                 }
             }
@@ -101,15 +101,15 @@ namespace Melretro.BelreTor.Common.Update
                 if (id >= 0)
                     key = string.Format("{0}.{1}", key, id);
 
-                if (pmeSiblingCount.ContainsKey(key))
+                if (siblingCount.ContainsKey(key))
                 {
                     RenameKey(key, string.Format("{0}.ord1", key));
-                    pmeSiblingCount[key]++;
-                    key = string.Format("{0}.ord{1}", key, pmeSiblingCount[key]);
+                    siblingCount[key]++;
+                    key = string.Format("{0}.ord{1}", key, siblingCount[key]);
                 }
                 else
                 {
-                    pmeSiblingCount.Add(key, 1);
+                    siblingCount.Add(key, 1);
                 }
 
                 SetMetadataProperty(key, value);
