@@ -29,7 +29,7 @@ namespace Melretro.BelreTor.AnalysisEngine
       private readonly Timer timer;
 
       public delegate void ProgressChangedHandler(Object status);
-      private ProgressChangedHandler bs;
+      private ProgressChangedHandler progressChanged;
       private string stepName;
       private long totalWork;
       private long workComplete;
@@ -41,20 +41,20 @@ namespace Melretro.BelreTor.AnalysisEngine
             ProgressChangedHandler oldval, newval;
             do
             {
-               oldval = bs;
+               oldval = progressChanged;
                // Lock-free subscribe: the combine is retried until no other thread has swapped the
                // delegate in between.
                newval = (ProgressChangedHandler)Delegate.Combine(oldval, value);
-            } while (oldval != Interlocked.CompareExchange(ref bs, newval, oldval));
+            } while (oldval != Interlocked.CompareExchange(ref progressChanged, newval, oldval));
          }
          remove
          {
             ProgressChangedHandler oldval, newval;
             do
             {
-               oldval = bs;
+               oldval = progressChanged;
                newval = (ProgressChangedHandler)Delegate.Remove(oldval, value);
-            } while (oldval != Interlocked.CompareExchange(ref bs, newval, oldval));
+            } while (oldval != Interlocked.CompareExchange(ref progressChanged, newval, oldval));
          }
       }
 
@@ -262,12 +262,12 @@ namespace Melretro.BelreTor.AnalysisEngine
             {
                Log.DebugFormat("Skip percent complete update from {0} to {1}", pctComplete, newPct);
             }
-            if (bs != null)
+            if (progressChanged != null)
             {
                try
                {
                   // Listeners receive a Pair of percentage and step name rather than event args.
-                  bs(new Pair<int, string>(pctComplete, step));
+                  progressChanged(new Pair<int, string>(pctComplete, step));
                }
                catch (Exception e)
                {
