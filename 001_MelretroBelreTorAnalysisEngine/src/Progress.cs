@@ -119,8 +119,8 @@ namespace Melretro.BelreTor.AnalysisEngine
          // Estimate minus time already elapsed. Example: an estimate of 300 s after 120 s elapsed
          // leaves 180 s; a request to add 240 s adds only 60 s, and a request of 180 s or less
          // adds nothing.
-         long timePoorlyReported = Interlocked.Read(ref approxRuntimeSeconds) - (long)monitorStopwatch.Elapsed.TotalSeconds;
-         nmt = nmt - timePoorlyReported;
+         long timeRemaining = Interlocked.Read(ref approxRuntimeSeconds) - (long)monitorStopwatch.Elapsed.TotalSeconds;
+         nmt = nmt - timeRemaining;
 
          if (nmt > 0)
          {
@@ -179,16 +179,16 @@ namespace Melretro.BelreTor.AnalysisEngine
 
             // We can't get a great percentage because we only know how long monitoring lasted last time
             // and sometimes, it took longer.
-            double est = monitorStopwatch.Elapsed.TotalSeconds;
+            double elapsed = monitorStopwatch.Elapsed.TotalSeconds;
             long runTime = Interlocked.Read(ref approxRuntimeSeconds);
 
             // Example: 90 s elapsed against 300 s expected gives 0.3 × 0.5 = 0.15, which is 15% of
             // the total.
-            double monPerComp = (est / runTime) * MONITOR_PCT_OF_TOTAL;
+            double monPerComp = (elapsed / runTime) * MONITOR_PCT_OF_TOTAL;
 
             if (monPerComp < 0)
             {
-                Log.DebugFormat("Monitor precent complete is {0} elapsed={1} runtime={2}", monPerComp, est, runTime);
+                Log.DebugFormat("Monitor precent complete is {0} elapsed={1} runtime={2}", monPerComp, elapsed, runTime);
             }
 
             // Say we've completed no more than the proper percent.
