@@ -19,7 +19,7 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
         {
         }
 
-        private void InterpretAzureDatabaseUserSessions(SqlDataReader datareader)
+        private void InterpretAzureGeoReplication(SqlDataReader datareader)
         {
             using (LOG.DebugCall("InterpretAzureGeoReplicationAnalyzer"))
             {
@@ -55,7 +55,7 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
         protected override void CommandComplete(SqlDataReader r)
         {
             CheckCancelled();
-            InterpretAzureDatabaseUserSessions(r);
+            InterpretAzureGeoReplication(r);
         }
     }
 
