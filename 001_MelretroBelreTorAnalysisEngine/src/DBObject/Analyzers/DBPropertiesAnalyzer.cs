@@ -32,13 +32,13 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
             {
             }
 
-            public DatabasePropertySettings(string displayName, string columnName, bool defaultValue, string trueText, string falseTExt)
+            public DatabasePropertySettings(string displayName, string columnName, bool defaultValue, string trueText, string falseText)
             {
                 ColumnName = columnName;
                 DisplayName = displayName;
                 DefaultValue = defaultValue;
                 TrueText = trueText;
-                FalseText = falseTExt;
+                FalseText = falseText;
             }
         }
 
