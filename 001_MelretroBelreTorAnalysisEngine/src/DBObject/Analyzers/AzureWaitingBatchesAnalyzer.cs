@@ -118,8 +118,7 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
                 return null;
             try
             {
-                WaitingResource wr = new WaitingResource(Convert.ToUInt32(parts[0]), Convert.ToUInt32(parts[1]), Convert.ToUInt64(parts[2]));
-                return wr;
+                return new WaitingResource(Convert.ToUInt32(parts[0]), Convert.ToUInt32(parts[1]), Convert.ToUInt64(parts[2]));
             }
             catch{}
             return null;
