@@ -58,7 +58,7 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
 
         private void InterpretAzureBlockingProcessesAnalyzer(SqlDataReader datareader)
         {
-            using (LOG.DebugCall("InterpretAzureAccessAllIPsAnalyzer"))
+            using (LOG.DebugCall("InterpretAzureBlockingProcessesAnalyzer"))
             {
                 try
                 {

@@ -29,7 +29,7 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
 
         private void InterpretAzureGeoReplicatedSecondaryAnalyzer(SqlDataReader datareader)
         {
-            using (LOG.DebugCall("InterpretAzureDatabaseDTUCapacityAnalyzer"))
+            using (LOG.DebugCall("InterpretAzureGeoReplicatedSecondaryAnalyzer"))
             {
                 try
                 {

@@ -28,7 +28,7 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
 
         private void InterpretAzureWaitingBatchesAnalyzer(SqlDataReader datareader)
         {
-            using (LOG.DebugCall("InterpretAzureDatabaseServiceTierAnalyzer"))
+            using (LOG.DebugCall("InterpretAzureWaitingBatchesAnalyzer"))
             {
                 try
                 {
