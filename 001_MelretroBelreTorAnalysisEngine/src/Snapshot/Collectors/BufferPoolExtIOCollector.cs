@@ -66,14 +66,14 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
         /// Keeps the counter values across every run of this collector, so averages and spike
         /// checks cover the whole collection.
         /// </summary>
-        List<int> list = new List<int>();
+        List<int> _counterValues = new List<int>();
         public double AvgBufferPoolExtIO
         {
             get
             {
-                if (list.Count > 0)
+                if (_counterValues.Count > 0)
                 {
-                    return list.Average();
+                    return _counterValues.Average();
                 }
                 return 0;
             }
@@ -94,14 +94,14 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
             int spikeIntervals = IOSpikeTimeInterval/_interval;
             // The list must hold more than spikeIntervals readings before any window can be
             // checked.
-            if (list.Count>spikeIntervals)
+            if (_counterValues.Count>spikeIntervals)
             {
-                for (int i = 0; i < list.Count - spikeIntervals; i++)
+                for (int i = 0; i < _counterValues.Count - spikeIntervals; i++)
                 {
                     bool flag = true;
                     for (int j = 0; j <= spikeIntervals; j++)
                     {
-                        if (list[i + j] >= IOSpikeLimit)
+                        if (_counterValues[i + j] >= IOSpikeLimit)
                         {
                             flag = true;
                         }
@@ -143,7 +143,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
                     if (_snapshot.State > 0)
                     {
                         _snapshot.CurrentValue.Add(cntr_value);
-                        list.Add(cntr_value);
+                        _counterValues.Add(cntr_value);
                     }
                 }
             }
