@@ -17,11 +17,11 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
         {
             get
             {
-                return _p;
+                return _processes;
             }
         }
 
-        private List<WMIProcess> _p = new List<WMIProcess>();
+        private List<WMIProcess> _processes = new List<WMIProcess>();
         public WMIProcessCollector(ServerVersion ver, int interval, int max) : 
             base(ver, "Win32_Process", 
             WMIProcess.GetPropNames(), interval, max)
@@ -37,7 +37,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
         {
             // A new list is assigned here instead of clearing the old one, so anything still
             // holding the list returned by Processes keeps the previous contents.
-            _p = new List<WMIProcess>(wmiObjects.Count);
+            _processes = new List<WMIProcess>(wmiObjects.Count);
             WMIProcess p;
             int index = _snapshot.WmiProcess.Rows.Count;
             foreach (WMIObjectProperties prop in wmiObjects)
@@ -54,7 +54,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
                 ++index;
                 // Logs every process at debug level on each collection.
                 LogDebug("Process: " + p.ToString());
-                _p.Add(p);
+                _processes.Add(p);
             }
             base.AddSnapshot(wmiObjects);
             Snapshots.Add(_snapshot);
@@ -65,12 +65,12 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
         /// </summary>
         public WMIProcess GetProcessById(uint id)
         {
-            if (null == _p)
+            if (null == _processes)
             {
                 return null;
             }
             WMIProcess p = null;
-            foreach (WMIProcess proc in _p)
+            foreach (WMIProcess proc in _processes)
             {
                 if (null != proc && id == proc.ProcessId)
                 {
