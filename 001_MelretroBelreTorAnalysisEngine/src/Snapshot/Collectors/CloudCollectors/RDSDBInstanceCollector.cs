@@ -69,8 +69,8 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors.CloudCollectors
                     {
                         // Only the first permission rule of each group is read, and the list from
                         // the last group replaces any earlier one.
-                        var ipraneges = group.IpPermissions.FirstOrDefault().Ipv4Ranges;
-                        lstOfIPranges = ipraneges.Select(x => x.CidrIp).ToList();
+                        var ipRanges = group.IpPermissions.FirstOrDefault().Ipv4Ranges;
+                        lstOfIPranges = ipRanges.Select(x => x.CidrIp).ToList();
                     }
                 }
                 //Describe instances
