@@ -52,7 +52,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
 
                 // Set to 0 before parsing, so that a missing or unparsable version still yields 0
                 // and IsWindows2008_Or_Newer reads false.
-                _windowsVersionNum = (float)0;
+                _windowsVersionNum = 0;
 
                 if (null == _props || null == _props.WindowsVersion)
                     return _windowsVersionNum.Value;

@@ -129,7 +129,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
                     try
                     {
                         n = Convert.ToInt32(pair.Value.Name);
-                        if (0 != (((ulong)mask) & (((ulong)1) << n)))
+                        if (0 != (mask & (((ulong)1) << n)))
                         {
                             total += pair.Value.AvgCpu;
                             ++cnt;
@@ -193,7 +193,7 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
                         try
                         {
                             n = Convert.ToInt32(pair.Value.Name);
-                            if (0 != (((ulong)mask) & (((ulong)1) << n)))
+                            if (0 != (mask & (((ulong)1) << n)))
                             {
                                 ++count;
                             }
