@@ -27,13 +27,11 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
 
         protected override void AddSnapshot(DataTable dt)
         {
-            var candidate = default(PageCompressionCandidate);
             // The list is never cleared. CandidateCount therefore counts rows from every table
             // received, and an empty table adds nothing.
             foreach (DataRow dr in dt.Rows)
             {
-                candidate = new PageCompressionCandidate(dr);
-                _candidates.Add(candidate);
+                _candidates.Add(new PageCompressionCandidate(dr));
             }
 
             base.AddSnapshot(dt);
