@@ -170,7 +170,6 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
 
                 // After this assignment configurationSettings is the snapshot's own table
                 // instance, so later changes to either one show in both.
-                configurationSettings = new DataTable();
                 configurationSettings = snapshot.ServerConfiguration;
 
                 #region Read VulunerableLogins
@@ -203,7 +202,6 @@ namespace Melretro.BelreTor.AnalysisEngine.Snapshot.Collectors
                 snapshot.SecuritySettings.Columns.Add("name", typeof(string));
                 snapshot.SecuritySettings.Columns.Add("value", typeof(int));
 
-                securitySettings = new DataTable();
                 securitySettings = snapshot.SecuritySettings;
 
                 if (datareader.NextResult())
