@@ -64,27 +64,27 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
                     #region 46
                     qas.AffectedBatchesQ46 = new AffectedBatches();
                     datareader.NextResult();
-                    string sqlText_46 = "";
-                    string queryText_46 = "";
+                    string sqlText = "";
+                    string queryText = "";
                     while (datareader.Read())
                     {
                         // Null or empty texts are skipped, so the list may hold fewer entries than
                         // the rows returned.
-                        queryText_46 = DataHelper.ToString(datareader, "query_sql_text");
-                        if(!String.IsNullOrEmpty(queryText_46)) { 
+                        queryText = DataHelper.ToString(datareader, "query_sql_text");
+                        if(!String.IsNullOrEmpty(queryText)) { 
                         // The short form is the first 50 characters plus "....". A 120-character
                         // query gives 54 characters. Texts of 50 characters or fewer are kept
                         // whole, but still get the suffix.
-                        if (queryText_46.Length > 50)
+                        if (queryText.Length > 50)
                         {
-                            sqlText_46 = queryText_46.Substring(0, 50) + "....";
+                            sqlText = queryText.Substring(0, 50) + "....";
                         }
                         else
                         {
-                            sqlText_46 = queryText_46.Substring(0, queryText_46.Length) + "....";
+                            sqlText = queryText.Substring(0, queryText.Length) + "....";
                         }
-                        AffectedBatch tuningRecommendation_46 = new AffectedBatch(sqlText_46, queryText_46);
-                        qas.AffectedBatchesQ46.Add(tuningRecommendation_46);
+                        AffectedBatch affectedBatch = new AffectedBatch(sqlText, queryText);
+                        qas.AffectedBatchesQ46.Add(affectedBatch);
                         }
                     }
                     #endregion
@@ -96,19 +96,19 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
                     datareader.NextResult();
                     while (datareader.Read())
                     {
-                        queryText_46 = DataHelper.ToString(datareader, "query_sql_text");
-                        if (!String.IsNullOrEmpty(queryText_46))
+                        queryText = DataHelper.ToString(datareader, "query_sql_text");
+                        if (!String.IsNullOrEmpty(queryText))
                         { 
-                        if (queryText_46.Length > 50)
+                        if (queryText.Length > 50)
                         {
-                            sqlText_46 = queryText_46.Substring(0, 50) + "....";
+                            sqlText = queryText.Substring(0, 50) + "....";
                         }
                         else
                         {
-                            sqlText_46 = queryText_46.Substring(0, queryText_46.Length) + "....";
+                            sqlText = queryText.Substring(0, queryText.Length) + "....";
                         }
-                        AffectedBatch tuningRecommendation_47 = new AffectedBatch(sqlText_46, queryText_46);
-                        qas.AffectedBatchesQ47.Add(tuningRecommendation_47);
+                        AffectedBatch affectedBatch = new AffectedBatch(sqlText, queryText);
+                        qas.AffectedBatchesQ47.Add(affectedBatch);
                         }
                     }
                     #endregion
@@ -118,19 +118,19 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
                     datareader.NextResult();
                     while (datareader.Read())
                     {
-                        queryText_46 = DataHelper.ToString(datareader, "query_sql_text");
-                        if (!String.IsNullOrEmpty(queryText_46))
+                        queryText = DataHelper.ToString(datareader, "query_sql_text");
+                        if (!String.IsNullOrEmpty(queryText))
                         { 
-                        if (queryText_46.Length > 50)
+                        if (queryText.Length > 50)
                         {
-                            sqlText_46 = queryText_46.Substring(0, 50) + "....";
+                            sqlText = queryText.Substring(0, 50) + "....";
                         }
                         else
                         {
-                            sqlText_46 = queryText_46.Substring(0, queryText_46.Length) + "....";
+                            sqlText = queryText.Substring(0, queryText.Length) + "....";
                         }
-                        AffectedBatch tuningRecommendation_48 = new AffectedBatch(sqlText_46, queryText_46);
-                        qas.AffectedBatchesQ48.Add(tuningRecommendation_48);
+                        AffectedBatch affectedBatch = new AffectedBatch(sqlText, queryText);
+                        qas.AffectedBatchesQ48.Add(affectedBatch);
                         }
                     }
                     #endregion
@@ -141,19 +141,19 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
                     while (datareader.Read())
                     {
                         // This set names its text column query_text, unlike the earlier sets.
-                        queryText_46 = DataHelper.ToString(datareader, "query_text");
-                        if (!String.IsNullOrEmpty(queryText_46))
+                        queryText = DataHelper.ToString(datareader, "query_text");
+                        if (!String.IsNullOrEmpty(queryText))
                         {
-                        if (queryText_46.Length > 50)
+                        if (queryText.Length > 50)
                         {
-                            sqlText_46 = queryText_46.Substring(0, 50) + "....";
+                            sqlText = queryText.Substring(0, 50) + "....";
                         }
                         else
                         {
-                            sqlText_46 = queryText_46.Substring(0, queryText_46.Length) + "....";
+                            sqlText = queryText.Substring(0, queryText.Length) + "....";
                         }
-                        AffectedBatch tuningRecommendation_49 = new AffectedBatch(sqlText_46, queryText_46);
-                        qas.AffectedBatchesQ49.Add(tuningRecommendation_49);
+                        AffectedBatch affectedBatch = new AffectedBatch(sqlText, queryText);
+                        qas.AffectedBatchesQ49.Add(affectedBatch);
                         }
                     }
 
@@ -162,19 +162,19 @@ namespace Melretro.BelreTor.AnalysisEngine.DBObject.Analyzers
                     while (datareader.Read())
                     {
                         // The Q50 set names its text column SQLText.
-                        queryText_46 = DataHelper.ToString(datareader, "SQLText");
-                        if (!String.IsNullOrEmpty(queryText_46))
+                        queryText = DataHelper.ToString(datareader, "SQLText");
+                        if (!String.IsNullOrEmpty(queryText))
                         { 
-                        if (queryText_46.Length > 50)
+                        if (queryText.Length > 50)
                         {
-                            sqlText_46 = queryText_46.Substring(0, 50) + "....";
+                            sqlText = queryText.Substring(0, 50) + "....";
                         }
                         else
                         {
-                            sqlText_46 = queryText_46.Substring(0, queryText_46.Length) + "....";
+                            sqlText = queryText.Substring(0, queryText.Length) + "....";
                         }
-                        AffectedBatch tuningRecommendation_50 = new AffectedBatch(sqlText_46, queryText_46);
-                        qas.AffectedBatchesQ50.Add(tuningRecommendation_50);
+                        AffectedBatch affectedBatch = new AffectedBatch(sqlText, queryText);
+                        qas.AffectedBatchesQ50.Add(affectedBatch);
                         }
                     }
                     #endregion
